@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace JallaVio
+{
+    public class GradientColorStack : StackLayout
+    {
+        public GradientColorStack()
+        {
+        }
+    }
+}

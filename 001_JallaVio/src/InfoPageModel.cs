@@ -1,0 +1,22 @@
+using System;
+using JallaVio.Model.REST;
+using Xamarin.Forms;
+
+namespace JallaVio
+{
+    public class InfoPageModel : BasePageModel
+    {
+        public InfoPageModel()
+        {
+        }
+
+        /// <summary>
+        /// Records a screen view for analytics every time the info page appears.
+        /// </summary>
+        protected override void ViewIsAppearing(object sender, EventArgs e)
+        {
+            base.ViewIsAppearing(sender, e);
+            SendEventScreeView("InfoPage");
+        }
+    }
+}
