@@ -1,10 +1,8 @@
 using JallaVio;
 using JallaVio.Interfaces;
 using JallaVio.Model.REST;
-using JallaVio.Shared;
-using FreshMvvm.FreshIOC;
+using static FreshMvvm.FreshIOC;
 using Acr.UserDialogs;
-using JallaVio.Models;
 using Newtonsoft.Json;
 using Plugin.FirebasePushNotification;
 using System;

@@ -4,7 +4,6 @@ using JallaVio.Model;
 using JallaVio.Model.REST;
 using JallaVio.Model.REST.Config;
 using JallaVio.Services;
-using JallaVio.Views;
 using Newtonsoft.Json;
 using Plugin.FirebasePushNotification;
 using System;

@@ -10,7 +10,6 @@ using System.Collections.Generic;
 using JallaVio.Model.REST.Config;
 using EvteFen.Services;
 using EvteFen.Services.Interfaces;
-using EvteFen.Model;
 using System.Linq;
 using JallaVio.Model.REST;
 using JallaVio.Services;

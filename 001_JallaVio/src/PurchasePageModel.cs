@@ -6,8 +6,6 @@ using JallaVio.Helper;
 using JallaVio.Interfaces;
 using JallaVio.Model.REST;
 using JallaVio.Model.REST.Config;
-using JallaVio.Model.REST.Notification;
-using JallaVio.Model.REST.Profile;
 using JallaVio.Model.REST.Purchase;
 using JallaVio.Services;
 using FreshMvvm;

@@ -1,4 +1,3 @@
-using JallaVio.ViewModel;
 using Plugin.FirebasePushNotification;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

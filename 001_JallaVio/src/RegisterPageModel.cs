@@ -3,7 +3,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using JallaVio.Model;
-using JallaVio.Model.TranslationTable;
 using Xamarin.Forms;
 using JallaVio.Interfaces;
 using JallaVio.Services;

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using System.Linq;
 using System.Windows.Input;
 using Acr.UserDialogs;
-using JallaVio.EventLog;
 using JallaVio.Helper;
 using JallaVio.Interfaces;
 using JallaVio.Model;
@@ -360,18 +359,18 @@ namespace JallaVio
 
                         if (TabTeamVisible)
                         {
-                            if (item.Home.Name.ToLower().Contains(SearchString.ToLower(), comparisonType) && filtered.Exists(obj => obj == item.Home.Name) == false)
+                            if (item.Home.Name.ToLower().IndexOf(SearchString.ToLower(), comparisonType) >= 0 && filtered.Exists(obj => obj == item.Home.Name) == false)
                             {
                                 filtered.Add(item.Home.Name);
                             }
-                            if (item.Away.Name.ToLower().Contains(SearchString.ToLower(), comparisonType) && filtered.Exists(obj => obj == item.Away.Name) == false)
+                            if (item.Away.Name.ToLower().IndexOf(SearchString.ToLower(), comparisonType) >= 0 && filtered.Exists(obj => obj == item.Away.Name) == false)
                             {
                                 filtered.Add(item.Away.Name);
                             }
                         }
                         else
                         {
-                            if (item.League.Name.ToLower().Contains(SearchString.ToLower(), comparisonType) && filtered.Exists(obj => obj == item.League.Name) == false)
+                            if (item.League.Name.ToLower().IndexOf(SearchString.ToLower(), comparisonType) >= 0 && filtered.Exists(obj => obj == item.League.Name) == false)
                             {
                                 filtered.Add(item.League.Name);
                             }
@@ -446,18 +445,18 @@ namespace JallaVio
                         bool found = false;
                         if (TabTeamVisible)
                         {
-                            if (item.Home.Name.ToLower().Contains(selectedItem.ToLower(), comparisonType))
+                            if (item.Home.Name.ToLower().IndexOf(selectedItem.ToLower(), comparisonType) >= 0)
                             {
                                 found = true;
                             }
-                            else if (item.Away.Name.ToLower().Contains(selectedItem.ToLower(), comparisonType))
+                            else if (item.Away.Name.ToLower().IndexOf(selectedItem.ToLower(), comparisonType) >= 0)
                             {
                                 found = true;
                             }
                         }
                         else
                         {
-                            if (item.League.Name.ToLower().Contains(selectedItem.ToLower(), comparisonType))
+                            if (item.League.Name.ToLower().IndexOf(selectedItem.ToLower(), comparisonType) >= 0)
                             {
                                 found = true;
                             }

@@ -339,7 +339,7 @@ namespace JallaVio
 
                 switchLiveTip = value;
                 
-                if (AppService.PurchaseSate == AppService.PurchaseStates.Free)
+                if (AppService.PurchaseSate == AppService.PurchaseStates.Light)
                 {
                     var selection = value;
                     App.DeRegisterForTopic("livetip");
@@ -569,7 +569,7 @@ namespace JallaVio
 
             // Free users are forced off regardless of what is stored. The setter also deregisters
             // the "livetip" topic.
-            if (AppService.PurchaseSate == AppService.PurchaseStates.Free)
+            if (AppService.PurchaseSate == AppService.PurchaseStates.Light)
             {
                 SwitchLiveTip = false;
             }

@@ -6,6 +6,7 @@ using JallaVio.Model.REST.Config;
 using JallaVio.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
+using Application = Xamarin.Forms.Application;
 
 namespace JallaVio
 {

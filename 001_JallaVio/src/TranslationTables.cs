@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 using EvteFen.Services;
 using FreshMvvm;
 using JallaVio.Interfaces;

@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace JallaVio.Themes
 {
-	[XamlFilePath("Themes/DarkTheme.xaml")]
 	public partial class DarkTheme : ResourceDictionary
 	{
 		public DarkTheme ()

@@ -202,7 +202,7 @@ namespace JallaVio.DataTemplates.GameOverview
             ChartMin13.Chart = star;
 
             Chart3.Chart.AnimationProgress = 0;
-            await Chart3.Chart.AnimateAsync(1);
+            await Chart3.Chart.AnimateAsync(true);
 
         }
     }

@@ -3,9 +3,6 @@ using Xamarin.Forms.Xaml;
 
 using Xamarin.Forms;
 using JallaVio.Services;
-using JallaVio.ViewModels;
-using JallaVio.ViewModels.Context;
-using JallaVio.ViewModels.Popups;
 using Microcharts.Forms;
 using System.Collections.Generic;
 using Microcharts;

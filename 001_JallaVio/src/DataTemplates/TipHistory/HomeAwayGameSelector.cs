@@ -21,7 +21,7 @@ namespace JallaVio.DataTemplates.TipHistory
         public HomeAwayGameSelector()
         {
             homeDataTemplate = new DataTemplate(typeof(HomeGameViewCell));
-            tipHistotyHeaderView = new DataTemplate(typeof(TipListViewHeadline));
+            tipHistotyHeaderView = new DataTemplate(typeof(GameOverview.ListViewHeadline));
         }
         protected override DataTemplate OnSelectTemplate(object item, BindableObject container)
         {

@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace JallaVio.Themes
+{
+	public partial class LightTheme : ResourceDictionary
+	{
+		public LightTheme ()
+		{
+			InitializeComponent ();
+		}
+	}
+}
