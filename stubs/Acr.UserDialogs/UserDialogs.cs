@@ -1,6 +1,6 @@
 // Stand-in for Acr.UserDialogs: alerts, confirmations and the login prompt are shown as the
-// Xamarin.Forms alerts of the current page, on the UI thread; loading and toasts go to the screen
-// output (LoadingTitle and the console).
+// Xamarin.Forms alerts of the current page, on the UI thread; loading and toasts are kept for the
+// screen (LoadingTitle, Toasts).
 using System;
 using System.Threading;
 using System.Threading.Tasks;
@@ -83,6 +83,9 @@ namespace Acr.UserDialogs
     {
         sealed class Nothing : IDisposable { public void Dispose() { } }
 
+        /// <summary>Toasts not yet shown on the screen.</summary>
+        public System.Collections.Concurrent.ConcurrentQueue<string> Toasts { get; } = new System.Collections.Concurrent.ConcurrentQueue<string>();
+
         /// <summary>The text of the loading dialog while it is shown, else null.</summary>
         public string LoadingTitle { get; private set; }
 
@@ -125,7 +128,7 @@ namespace Acr.UserDialogs
 
         public IDisposable Toast(ToastConfig config)
         {
-            Console.WriteLine("[toast] " + config.Message);
+            Toasts.Enqueue(config.Message);
             return new Nothing();
         }
     }

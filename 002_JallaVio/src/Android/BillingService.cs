@@ -12,7 +12,7 @@ using Xamarin.Forms;
 using Device = Xamarin.Forms.Device;
 using JallaVio.Model.REST.Purchase;
 
-namespace JallaVio.Android
+namespace JallaVio.Droid
 {
     public class BillingService : IBillingService
     {

@@ -1,20 +1,18 @@
 using System.IO;
-using System.Linq;
 using EvteFen.Services.Interfaces;
 
 namespace EvteFen.Services
 {
     /// <summary>
-    /// Reads the files bundled into the app as embedded resources.
+    /// Reads the files bundled into the app as embedded resources named by their file names.
     /// </summary>
     public class LocalStorageService : ILocalStorageService
     {
         public string Load(string jsonFileName)
         {
-            var assembly = typeof(LocalStorageService).Assembly;
-            var name = assembly.GetManifestResourceNames().FirstOrDefault(n => n.EndsWith("." + jsonFileName))
+            var stream = typeof(LocalStorageService).Assembly.GetManifestResourceStream(jsonFileName)
                 ?? throw new FileNotFoundException("Not bundled: " + jsonFileName);
-            using (var reader = new StreamReader(assembly.GetManifestResourceStream(name)))
+            using (var reader = new StreamReader(stream))
                 return reader.ReadToEnd();
         }
     }

@@ -6,6 +6,8 @@ using Xamarin.Forms.Platform.Android;
 
 using Button = Xamarin.Forms.Button;
 
+[assembly: ExportRenderer(typeof(Button), typeof(CustomButtonRenderer))]
+
 namespace JallaVio.Droid.CustomRenderer
 {
     public class CustomButtonRenderer : ButtonRenderer

@@ -6,6 +6,8 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(JallaVio.GradientColorStack), typeof(JallaVio.Droid.CustomRenderer.GradientColorStackRenderer_Droid))]
+
 namespace JallaVio.Droid.CustomRenderer
 {
     public class GradientColorStackRenderer_Droid : VisualElementRenderer<StackLayout>

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using JallaVio.Interfaces;
 using Xamarin.Forms;
 
+[assembly: Dependency(typeof(JallaVio.Droid.Service.EventTrackerDroid))]
+
 namespace JallaVio.Droid.Service
 {
     public class EventTrackerDroid : IEventTracker
