@@ -141,12 +141,12 @@ namespace JallaVio
 
         public async void SetRegisterButtinActiveStatus(string email)
         {
-            // The email validation below always sets IsEnabled, overwriting whatever this check
+            // The code check below always sets IsEnabled, overwriting whatever this check
             // decided.
             if (string.IsNullOrEmpty(email) || string.IsNullOrWhiteSpace(email) || email.Length <= 3)
                 registerButtonActiveStatus.IsEnabled = false;
 
-            if (await JallaVio.Helper.ValidateEmail.IsValidEmail(email))
+            if (email?.Trim().Length == 6)
                 registerButtonActiveStatus.IsEnabled = true;
             else
                 registerButtonActiveStatus.IsEnabled = false;

@@ -35,7 +35,11 @@ namespace Android.OS
 
         public bool IsCurrentThread => Thread.CurrentThread == thread;
 
-        public bool IsIdle => queue.Count == 0 && !busy && Volatile.Read(ref operations) == 0;
+        /// <summary>No work is queued or running.</summary>
+        public bool IsQuiet => queue.Count == 0 && !busy;
+
+        /// <summary>Quiet, and no async operation started on the UI thread is still running.</summary>
+        public bool IsIdle => IsQuiet && Volatile.Read(ref operations) == 0;
 
         public override void Post(SendOrPostCallback d, object state)
         {

@@ -42,7 +42,9 @@ namespace Phone
 
             var head = Assembly.Load(new AssemblyName("JallaVio.Android"));
             AndroidSystem.Boot(head, Path.Combine(Path.GetDirectoryName(head.Location), "AndroidManifest.xml"));
-            return new Phone();
+            var phone = new Phone();
+            phone.Settle();
+            return phone;
         }
 
         static Looper Ui => Looper.MainLooper;
@@ -54,7 +56,8 @@ namespace Phone
             DateTime? quietSince = null;
             while (DateTime.UtcNow < deadline)
             {
-                bool quiet = Ui.IsIdle || (Platform.Dialogs.Count > 0 && QueueEmpty());
+                // An open dialog holds the code that waits for it, so it counts as idle.
+                bool quiet = Ui.IsIdle || (Platform.Dialogs.Count > 0 && Ui.IsQuiet);
                 if (!quiet)
                     quietSince = null;
                 else if (quietSince == null)
@@ -63,15 +66,6 @@ namespace Phone
                     return;
                 Thread.Sleep(20);
             }
-        }
-
-        static bool QueueEmpty()
-        {
-            bool empty = false;
-            var done = new ManualResetEventSlim();
-            Ui.Post(_ => { empty = true; done.Set(); }, null);
-            done.Wait(TimeSpan.FromMilliseconds(100));
-            return empty;
         }
 
         /// <summary>The screen once the app is idle.</summary>

@@ -29,7 +29,7 @@ namespace JallaVio.Tests
 
         public string DataFolder { get; }
 
-        public PhoneHost(string dataFolder = null, string language = null)
+        public PhoneHost(string dataFolder = null, string language = "en-US")
         {
             DataFolder = dataFolder ?? Path.Combine(Path.GetTempPath(), "jallavio-phone-" + Guid.NewGuid().ToString("N"));
             var folder = Path.GetDirectoryName(typeof(PhoneHost).Assembly.Location);
