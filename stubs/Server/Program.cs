@@ -181,6 +181,12 @@ app.MapGet("/api/config/{version}", (string version) => Results.Json(new
     trialMode = new { time = cfg.GetValue("DynamicConfig:TrialMode:time", 59) },
 }));
 
+app.MapGet("/imprint", () => Page("Imprint", "This is the placeholder imprint page of the backend stand-in; it holds no real imprint."));
+
+app.MapGet("/privacy", () => Page("Privacy policy", "This is the placeholder privacy page of the backend stand-in; it holds no real privacy policy."));
+
+app.MapGet("/terms", () => Page("Terms of use", "This is the placeholder terms page of the backend stand-in; it holds no real terms of use."));
+
 // ---------------- authenticated ----------------
 
 var api = app.MapGroup("/api").AddEndpointFilter(async (ctx, next) =>
@@ -354,6 +360,9 @@ static void Mail(string to, string kind, string code) => Console.WriteLine($"MAI
 
 static IResult Check(bool ok, string code, string message, string? id = null) =>
     Results.Json(new { ok, code, message, id });
+
+static IResult Page(string heading, string text) =>
+    Results.Content($"<!DOCTYPE html><html><head><meta charset=\"utf-8\"><title>{heading}</title></head><body><h1>{heading}</h1><p>{text}</p></body></html>", "text/html");
 
 static IResult BadBody() =>
     Results.Json(new { ok = false, code = "F00", message = "The request body is not valid JSON.", id = (string?)null }, statusCode: 400);
