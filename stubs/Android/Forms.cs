@@ -118,7 +118,29 @@ namespace Xamarin.Forms.Platform.Android
                 while (application.MainPage?.Navigation.ModalStack.Count > 0)
                     application.MainPage.Navigation.PopModalAsync(false);
             };
+            // Like the native carousel, a CarouselView moves to the item the app scrolls it to.
+            application.DescendantAdded += (sender, e) =>
+            {
+                if (e.Element is CarouselView carousel)
+                    carousel.ScrollToRequested += ScrollCarousel;
+            };
+            application.DescendantRemoved += (sender, e) =>
+            {
+                if (e.Element is CarouselView carousel)
+                    carousel.ScrollToRequested -= ScrollCarousel;
+            };
             Looper.MainLooper.AfterWork += UpdatePages;
+        }
+
+        static void ScrollCarousel(object sender, ScrollToRequestEventArgs e)
+        {
+            var carousel = (CarouselView)sender;
+            var items = carousel.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
+            int position = e.Mode == ScrollToMode.Element ? items.IndexOf(e.Item) : e.Index;
+            if (position < 0 || position >= items.Count)
+                return;
+            carousel.SetValueFromRenderer(CarouselView.PositionProperty, position);
+            carousel.SetValueFromRenderer(CarouselView.CurrentItemProperty, items[position]);
         }
 
         /// <summary>The pages on screen: the top modal page or the main page, then the current page of each container.</summary>
