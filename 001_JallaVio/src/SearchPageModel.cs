@@ -197,6 +197,30 @@ namespace JallaVio
             }
         }
 
+        bool pullToReloadIsRefreshing;
+        public bool PullToReloadIsRefreshing
+        {
+            get => pullToReloadIsRefreshing;
+            set
+            {
+                pullToReloadIsRefreshing = value;
+                RaisePropertyChanged(nameof(PullToReloadIsRefreshing));
+            }
+        }
+
+        /// <summary>
+        /// Reloads the games of the chosen team or league, for subscribers.
+        /// </summary>
+        public Command PullToReloadCommand => new Command(async () =>
+        {
+            PullToReloadIsRefreshing = true;
+            if (App.HasInAppPurchase && !string.IsNullOrEmpty(SelectedGameItem))
+            {
+                await LoadFilteredGamesList(SelectedGameItem);
+            }
+            PullToReloadIsRefreshing = false;
+        });
+
         public Command<string> FilterSelected
         {
             get

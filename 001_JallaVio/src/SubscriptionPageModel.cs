@@ -349,6 +349,28 @@ namespace JallaVio
             }
         }
 
+        /// <summary>
+        /// Looks for the subscription among the store's purchases; without one the restore error
+        /// is shown.
+        /// </summary>
+        public Command RestorePurchaseCommand => new Command(async () =>
+            {
+                UserDialogs.Instance.ShowLoading("Loading...");
+                var restored = await billingService.RestorePurchasedItem(Device.RuntimePlatform == Device.iOS ? restConfig.AboNameIOS : restConfig.AboNameAndroid);
+                UserDialogs.Instance.HideLoading();
+                if (restored)
+                {
+                    SendEventPurchase("Restored");
+                    App.HasInAppPurchase = true;
+                    App.InitRegisterForTopic();
+                    await CoreMethods.PopPageModel();
+                }
+                else
+                {
+                    CheckPurchaseError("RestoreFailed");
+                }
+            });
+
         public Command OpenSettingsCommand => new Command(async () =>
             {
                 try

@@ -123,13 +123,30 @@ namespace Xamarin.Forms.Platform.Android
             {
                 if (e.Element is CarouselView carousel)
                     carousel.ScrollToRequested += ScrollCarousel;
+                if (e.Element is ScrollView scrollView)
+                    scrollView.ScrollToRequested += Scroll;
             };
             application.DescendantRemoved += (sender, e) =>
             {
                 if (e.Element is CarouselView carousel)
                     carousel.ScrollToRequested -= ScrollCarousel;
+                if (e.Element is ScrollView scrollView)
+                    scrollView.ScrollToRequested -= Scroll;
             };
             Looper.MainLooper.AfterWork += UpdatePages;
+        }
+
+        /// <summary>The elements the app scrolled to, the newest last.</summary>
+        public static List<Element> ScrolledTo { get; } = new();
+
+        /// <summary>Like the native scroll view, it scrolls to what the app asks and reports the end of the scroll.</summary>
+        static void Scroll(object sender, ScrollToRequestedEventArgs e)
+        {
+            var scrollView = (ScrollView)sender;
+            if (e.Mode == ScrollToMode.Element)
+                ScrolledTo.Add((Element)e.Element);
+            ((IScrollViewController)scrollView).SetScrolledPosition(e.ScrollX, e.ScrollY);
+            ((IScrollViewController)scrollView).SendScrollFinished();
         }
 
         static void ScrollCarousel(object sender, ScrollToRequestEventArgs e)

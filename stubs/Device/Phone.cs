@@ -85,6 +85,8 @@ namespace Phone
                 }
                 news.AddRange(Platform.Opened.Skip(openedShown).Select(u => "opened: " + u));
                 openedShown = Platform.Opened.Count;
+                news.AddRange(Platform.ScrolledTo.Select(e => "scrolled to: " + (global::Phone.Screen.NameOf(e) ?? e.GetType().Name)));
+                Platform.ScrolledTo.Clear();
                 text = global::Phone.Screen.Render(news);
             }, null);
             return text;
