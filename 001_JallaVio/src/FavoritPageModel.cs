@@ -281,8 +281,9 @@ namespace JallaVio
                 var FavModel = new FavoritGameListModel();
 
                 // Each combination is a list of entries whose key is matched against GameItem.Id;
-                // a single favourite is one such entry.
-                var combis = this.favoritService.GetCombiGames();
+                // a single favourite is one such entry. A copy, as expired ones are deleted from
+                // the stored list while this one is walked.
+                var combis = new List<List<FavoritItem>>(this.favoritService.GetCombiGames());
                 var singles = this.favoritService.GetSingleGames();
 
                 List<string> gameIdListToDelete = new List<string>();
@@ -296,8 +297,8 @@ namespace JallaVio
                 // Kombitipps
                 int index = 0;
                 // index is both the header number (index + 1) and the id passed to DelCombiGames
-                // and stored as CombiTipId. It goes up for every combination, whether kept or
-                // removed.
+                // and stored as CombiTipId: the position in the stored list, so it goes up only
+                // for a kept combination.
                 combis.ForEach((combi) =>
                 {
                     FavModel = new FavoritGameListModel();
@@ -361,12 +362,12 @@ namespace JallaVio
                     if (CountFinishedMatches < CountMatches) {
                        // Neues Favoriten Model zur Favoritenliste hinzufügen
                        local.Add(FavModel);
+                       index++;
                     }
                     else
                     {
                        this.favoritService.DelCombiGames(index);
                     }
-                   index++;
                 });
                 // einmalige Spiele
                 FavModel = new FavoritGameListModel();
