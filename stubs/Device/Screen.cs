@@ -147,6 +147,8 @@ namespace Phone
                 if (!AppearedCells.TryGetValue(cell, out _))
                 {
                     AppearedCells.Add(cell, null);
+                    // The cell's own Appearing, as the phone's list raises it, and the list's.
+                    cell.SendAppearing();
                     listView.SendCellAppearing(cell);
                 }
                 int first = nodes.Count;
