@@ -48,6 +48,10 @@ namespace JallaVio.Tests
         public object Static(string assembly, string type, string method, params object[] args)
             => context.LoadFromAssemblyName(new AssemblyName(assembly)).GetType(type).GetMethod(method).Invoke(null, args);
 
+        /// <summary>A value of an enum type inside the phone, e.g. to pass to <see cref="Static"/>.</summary>
+        public object Enum(string assembly, string type, string name)
+            => System.Enum.Parse(context.LoadFromAssemblyName(new AssemblyName(assembly)).GetType(type), name);
+
         public void Dispose() => Call("Quit");
     }
 }
