@@ -77,7 +77,7 @@ namespace Phone
                     Line("[" + editor.Placeholder + ": " + editor.Text + "]");
                     return;
                 case SearchBar search:
-                    Line("[search " + search.Placeholder + ": " + search.Text + "]");
+                    Line("[search " + (string.IsNullOrEmpty(search.Placeholder) ? NameOf(search) : search.Placeholder) + ": " + search.Text + "]");
                     return;
                 case Button button:
                     Line("<" + button.Text + ">" + (button.IsEnabled ? "" : " disabled") + Colours(button));

@@ -230,8 +230,10 @@ public sealed class Games
         d.Extra = new ExtraOut(new StadiumOut(g.Venue.Name, g.Venue.City, g.Venue.Country, g.Venue.Capacity),
             new NameOut(g.Referee), g.Round);
         d.Timeline = Timeline(g, c);
-        d.Lineup = g.Lineup == null ? null : new LineupOut(Side(g.Lineup.Home), Side(g.Lineup.Away));
-        d.HasLineup = d.Lineup == null ? 0 : 1;
+        // A game without a known lineup gets empty lists, which the app shows as "no lineup".
+        var lineup = g.Lineup ?? new SeedLineup();
+        d.Lineup = new LineupOut(Side(lineup.Home), Side(lineup.Away));
+        d.HasLineup = g.Lineup == null ? 0 : 1;
         d.Uuid = new Guid(MD5.HashData(Encoding.UTF8.GetBytes("game:" + g.Id))).ToString();
         d.StandingPointsHome = FormPoints(g, "home");
         d.StandingPointsAway = FormPoints(g, "away");

@@ -14,8 +14,6 @@ namespace JallaVio.Tests
     /// </summary>
     public class AccountTests
     {
-        static string NewEmail() => "user" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.com";
-
         static string Register(PhoneHost phone, string email, string password)
         {
             phone.Do("tap Register");
@@ -25,24 +23,12 @@ namespace JallaVio.Tests
             return phone.Do("tap Register");
         }
 
-        /// <summary>An account confirmed through the backend, as another phone would have made it.</summary>
-        static async Task Confirmed(Backend backend, string email, string password)
-        {
-            FormsPlatform.Ensure();
-            var properties = new PropertiesService();
-            var rest = new RESTService(new RemoteRepository(properties), new LoginService(properties));
-            AppService.Userstate = AppService.UserStates.NoRegistration;
-            var registered = await rest.PostRegister(new RegistrationModel { Email = email, Password = password, ConfirmPassword = password, lng = "en" });
-            AppService.UserId = registered.Id;
-            await rest.GetConfirmMail(backend.MailedCode(email, "register"));
-        }
-
         [Fact]
         public void Registration_lists_the_faults_of_the_form_then_asks_for_the_mailed_code()
         {
             using var backend = new Backend();
             using var phone = new PhoneHost();
-            var email = NewEmail();
+            var email = Accounts.NewEmail();
 
             var screen = Register(phone, email, "abc");
             Assert.Contains("The password needs at least 6 characters", screen);
@@ -61,7 +47,7 @@ namespace JallaVio.Tests
         public void The_code_page_refuses_a_wrong_code_resends_and_confirms_the_mailed_one_also_after_a_restart()
         {
             using var backend = new Backend();
-            var email = NewEmail();
+            var email = Accounts.NewEmail();
             string data;
             using (var phone = new PhoneHost())
             {
@@ -93,8 +79,8 @@ namespace JallaVio.Tests
         public async Task Login_refuses_a_wrong_password_and_shows_the_purchase_page_to_a_user_without_premium()
         {
             using var backend = new Backend();
-            var email = NewEmail();
-            await Confirmed(backend, email, "Secret1");
+            var email = Accounts.NewEmail();
+            await Accounts.Confirmed(backend, email);
             using var phone = new PhoneHost();
             phone.Screen();
 
@@ -115,8 +101,8 @@ namespace JallaVio.Tests
         public async Task A_forgotten_password_is_reset_with_the_mailed_code_and_only_the_new_one_works()
         {
             using var backend = new Backend();
-            var email = NewEmail();
-            await Confirmed(backend, email, "Secret1");
+            var email = Accounts.NewEmail();
+            await Accounts.Confirmed(backend, email);
             using var phone = new PhoneHost();
             phone.Screen();
 
@@ -142,8 +128,8 @@ namespace JallaVio.Tests
         public async Task The_server_refusals_are_shown_in_the_language_of_the_app()
         {
             using var backend = new Backend();
-            var email = NewEmail();
-            await Confirmed(backend, email, "Secret1");
+            var email = Accounts.NewEmail();
+            await Accounts.Confirmed(backend, email);
             using var phone = new PhoneHost(language: "de-DE");
             phone.Screen();
 

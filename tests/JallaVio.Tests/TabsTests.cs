@@ -27,43 +27,6 @@ namespace JallaVio.Tests
             FormsPlatform.Ensure();
         }
 
-        /// <summary>A registered and confirmed account on the backend, as BackendTests makes it.</summary>
-        static async Task<string> Account(Backend backend)
-        {
-            AppService.Userstate = AppService.UserStates.NoRegistration;
-            var properties = new PropertiesService();
-            var rest = new RESTService(new RemoteRepository(properties), new LoginService(properties));
-            var email = "user" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.com";
-            var registered = await rest.PostRegister(new RegistrationModel { Email = email, Password = "Secret1", ConfirmPassword = "Secret1", lng = "en" });
-            AppService.UserId = registered.Id;
-            Assert.Equal("M03", (await rest.GetConfirmMail(backend.MailedCode(email, "register"))).Code);
-            return email;
-        }
-
-        /// <summary>The phone with the store subscription bought, which only a test can do.</summary>
-        static PhoneHost Subscriber(string dataFolder = null)
-        {
-            var phone = new PhoneHost(dataFolder);
-            phone.Static("Plugin.InAppBilling", "Plugin.InAppBilling.InAppBillingImplementation", "AddPurchase",
-                new RestConfig().AboNameAndroid, phone.Enum("Plugin.InAppBilling", "Plugin.InAppBilling.ItemType", "Subscription"));
-            return phone;
-        }
-
-        /// <summary>
-        /// Logs in on the login form and closes the server's infobox. A user without server premium
-        /// is offered the purchase page once; while that page is missing, its push fails, the login
-        /// is undone and the user logs in again.
-        /// </summary>
-        static string LogIn(PhoneHost phone, string email)
-        {
-            phone.Screen();
-            phone.Do("type E-mail " + email);
-            phone.Do("type Password Secret1");
-            var screen = phone.Do("tap Log in");
-            phone.Do(screen.Contains("== PurchasePage") ? "back" : "tap Log in");
-            return phone.Do("tap OK");
-        }
-
         /// <summary>The list row (or group heading) that shows the text.</summary>
         static string Row(string screen, string text)
             => screen.Split(Environment.NewLine + "  - ").Single(row => row.Contains(text));
@@ -85,9 +48,9 @@ namespace JallaVio.Tests
         public async Task Upcoming_games_are_counted_and_listed_by_day_with_the_last_three_results_of_both_teams()
         {
             using var backend = new Backend();
-            var email = await Account(backend);
-            using var phone = Subscriber();
-            LogIn(phone, email);
+            var email = await Accounts.Confirmed(backend);
+            using var phone = Accounts.Subscriber();
+            Accounts.LogIn(phone, email);
             var upcoming = new[] { 20, 45, 90, 150, 180, 1470, 1560, 1680, 1800, 1920 };
             int On(DateTime day) => upcoming.Count(offset => KickOffDay(offset) == day);
 
@@ -129,9 +92,9 @@ namespace JallaVio.Tests
         public async Task The_multicheck_lists_its_games_and_its_badge_counts_them()
         {
             using var backend = new Backend();
-            var email = await Account(backend);
-            using var phone = Subscriber();
-            LogIn(phone, email);
+            var email = await Accounts.Confirmed(backend);
+            using var phone = Accounts.Subscriber();
+            Accounts.LogIn(phone, email);
 
             var screen = phone.Do("tab Multicheck");
             Assert.Contains("STONEGATE ROVERS", screen);
@@ -147,7 +110,7 @@ namespace JallaVio.Tests
         public async Task Favourites_show_combinations_and_single_games_with_saved_scores_drop_finished_ones_and_can_be_removed()
         {
             using var backend = new Backend();
-            var email = await Account(backend);
+            var email = await Accounts.Confirmed(backend);
             // Combinations have no maker in the app: they are in the phone's storage from an earlier
             // session, with finished games (7201, 7202) and running ones (7104, 7105).
             var data = Path.Combine(Path.GetTempPath(), "jallavio-phone-" + Guid.NewGuid().ToString("N"));
@@ -158,8 +121,8 @@ namespace JallaVio.Tests
             stored.AddCombiGames(new List<FavoritItem> { new FavoritItem { key = "7104", scoreSaved = "20' - 0-0" }, new FavoritItem { key = "7201", scoreSaved = "67' - 1-1" } });
             stored.AddCombiGames(new List<FavoritItem> { new FavoritItem { key = "7202" } });
             stored.AddCombiGames(new List<FavoritItem> { new FavoritItem { key = "7105", scoreSaved = "30' - 1-0" } });
-            using var phone = Subscriber(data);
-            LogIn(phone, email);
+            using var phone = Accounts.Subscriber(data);
+            Accounts.LogIn(phone, email);
             Assert.Contains("toast: Added to favorites", phone.Do("tap FavoriteIcon"));
 
             var screen = phone.Do("tab Favorites");
@@ -186,9 +149,9 @@ namespace JallaVio.Tests
         public async Task The_tip_history_shows_day_headings_tip_and_goal_minutes_and_whether_each_tip_was_right()
         {
             using var backend = new Backend();
-            var email = await Account(backend);
-            using var phone = Subscriber();
-            LogIn(phone, email);
+            var email = await Accounts.Confirmed(backend);
+            using var phone = Accounts.Subscriber();
+            Accounts.LogIn(phone, email);
 
             var screen = phone.Do("tab Watched bets");
             // The finished games with a tip, newest first.
@@ -210,10 +173,10 @@ namespace JallaVio.Tests
         public async Task A_user_without_the_store_subscription_gets_the_subscription_page_on_every_tab()
         {
             using var backend = new Backend();
-            var email = await Account(backend);
+            var email = await Accounts.Confirmed(backend);
             using var phone = new PhoneHost();
 
-            Assert.Contains("== SubscriptionPage", LogIn(phone, email));
+            Assert.Contains("== SubscriptionPage", Accounts.LogIn(phone, email));
             foreach (var tab in new[] { "Upcoming", "Multicheck", "Favorites", "Watched bets" })
             {
                 var screen = phone.Do("tab " + tab);
@@ -223,3 +186,4 @@ namespace JallaVio.Tests
         }
     }
 }
+
