@@ -16,7 +16,7 @@ namespace Phone
 
         static string Label(Node node) => node.Element switch
         {
-            Button button => button.Text,
+            Button button => string.IsNullOrEmpty(button.Text) ? Screen.SourceName(button.ImageSource) : button.Text,
             ImageButton imageButton => Screen.SourceName(imageButton.Source),
             Image image => Screen.SourceName(image.Source),
             Label label => label.FormattedText?.ToString() ?? label.Text,

@@ -48,9 +48,12 @@ namespace Phone
             return null;
         }
 
+        /// <summary>The visible elements of the page, its navigation bar's view first.</summary>
         public static List<Node> Walk(Page page)
         {
             var nodes = new List<Node>();
+            if (page.Parent is NavigationPage && NavigationPage.GetHasNavigationBar(page) && NavigationPage.GetTitleView(page) is View titleView)
+                Walk(titleView, 0, null, null, -1, 0, nodes);
             Walk(page, 0, null, null, -1, 0, nodes);
             return nodes;
         }
@@ -80,7 +83,7 @@ namespace Phone
                     Line("[search " + (string.IsNullOrEmpty(search.Placeholder) ? NameOf(search) : search.Placeholder) + ": " + search.Text + "]");
                     return;
                 case Button button:
-                    Line("<" + button.Text + ">" + (button.IsEnabled ? "" : " disabled") + Colours(button));
+                    Line("<" + (string.IsNullOrEmpty(button.Text) ? SourceName(button.ImageSource) : button.Text) + ">" + (button.IsEnabled ? "" : " disabled") + Colours(button));
                     return;
                 case ImageButton imageButton:
                     Line("<" + SourceName(imageButton.Source) + ">");

@@ -70,7 +70,7 @@ namespace JallaVio.Tests
 
             await login.SetLoginData(email, "Wrong1");
             var loggingIn = login.Login();
-            Assert.Contains("LoginDialogInvalidLogin", FormsPlatform.Answer("OK"));
+            Assert.Contains("Incorrect e-mail or password.", FormsPlatform.Answer("OK"));
 
             Assert.False(await loggingIn);
             Assert.Equal(AppService.UserStates.LoggedOut, AppService.Userstate);

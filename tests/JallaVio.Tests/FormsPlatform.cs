@@ -10,7 +10,7 @@ namespace JallaVio.Tests
 {
     /// <summary>
     /// The phone's Xamarin.Forms platform for tests of services that need it (properties,
-    /// alerts), set up once in this process with an application that shows an empty page.
+    /// alerts, texts), set up once in this process with an application that shows an empty page.
     /// </summary>
     static class FormsPlatform
     {
@@ -21,6 +21,9 @@ namespace JallaVio.Tests
             {
                 Xamarin.Forms.Forms.Init(new Activity(), null);
                 new Application { MainPage = new ContentPage { IsPlatformEnabled = true } };
+                // The texts in the language of this machine, as the app loads them at its start.
+                FreshMvvm.FreshIOC.Container.Register<JallaVio.Interfaces.IDatabase, JallaVio.Services.RealmDatabaseService>();
+                TranslationTables.InitStaticValues();
             }, null);
             return true;
         });
