@@ -263,10 +263,9 @@ namespace JallaVio
 
                 try
                 {
-                    // Data and the last match id from an earlier notification are dropped before
-                    // the new payload is read.
+                    // Data from an earlier notification are dropped before the new payload is read;
+                    // the last match id stays, so the same match is not opened twice in a row.
                     PushNotificationObjectDict.Clear();
-                    App.LastMatchId = "";
 
                     foreach (string key in p.Data.Keys)
                     {
@@ -353,7 +352,6 @@ namespace JallaVio
                 try
                 {
                     PushNotificationObjectDict.Clear();
-                    App.LastMatchId = "";
 
                     foreach (string key in p.Data.Keys)
                     {

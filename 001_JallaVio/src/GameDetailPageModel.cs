@@ -507,7 +507,9 @@ namespace JallaVio
                             }
                             else
                             {
-                                favoritService.AddSingleGame(matchID, LiveGameItemParam);
+                                // The game as the detail shows it: an item from a notification
+                                // holds only its id, and the saved score needs its minute.
+                                favoritService.AddSingleGame(matchID, Items?.FirstOrDefault() ?? LiveGameItemParam);
                                 SendEvent("AddFavorit", "GameType", "SingleGame");
                             }
 
