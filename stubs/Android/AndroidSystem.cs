@@ -14,7 +14,6 @@ namespace Android.App
         static readonly XNamespace AndroidNs = "http://schemas.android.com/apk/res/android";
 
         public static string PackageName { get; private set; }
-        public static string Label { get; private set; }
         public static Bundle MetaData { get; } = new Bundle();
         public static Activity CurrentActivity { get; private set; }
 
@@ -27,7 +26,6 @@ namespace Android.App
             var manifest = XDocument.Load(manifestPath).Root;
             PackageName = (string)manifest.Attribute("package");
             var application = manifest.Element("application");
-            Label = (string)application?.Attribute(AndroidNs + "label");
             foreach (var data in application?.Elements("meta-data") ?? Enumerable.Empty<XElement>())
                 MetaData.PutString((string)data.Attribute(AndroidNs + "name"), (string)data.Attribute(AndroidNs + "value"));
 

@@ -26,14 +26,11 @@ namespace Phone
         }
 
         /// <summary>
-        /// Boots the phone with its storage in dataDir (emptied first when fresh) and the given
-        /// language, and starts the app.
+        /// Boots the phone with its storage in dataDir and the given language, and starts the app.
         /// </summary>
-        public static Phone Start(string dataDir, string language = null, bool fresh = false)
+        public static Phone Start(string dataDir, string language = null)
         {
             dataDir = Path.GetFullPath(dataDir);
-            if (fresh && Directory.Exists(dataDir))
-                Directory.Delete(dataDir, true);
             Directory.CreateDirectory(dataDir);
             // The app's own folders (Personal, the app's home) lie in the phone's storage.
             Environment.SetEnvironmentVariable("HOME", dataDir);

@@ -15,8 +15,6 @@ namespace FreshMvvm
 
         public Page CurrentPage { get; set; }
 
-        public FreshBasePageModel PreviousPageModel { get; set; }
-
         public virtual void Init(object initData)
         {
         }

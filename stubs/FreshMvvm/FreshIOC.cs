@@ -10,7 +10,6 @@ namespace FreshMvvm
     public interface IRegisterOptions
     {
         IRegisterOptions AsSingleton();
-        IRegisterOptions AsMultiInstance();
     }
 
     public interface IFreshIOC
@@ -40,7 +39,6 @@ namespace FreshMvvm
             public bool Singleton;
 
             public IRegisterOptions AsSingleton() { Singleton = true; return this; }
-            public IRegisterOptions AsMultiInstance() { Singleton = false; Instance = null; return this; }
         }
 
         readonly Dictionary<Type, Registration> registrations = new Dictionary<Type, Registration>();

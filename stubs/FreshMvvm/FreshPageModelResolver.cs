@@ -23,7 +23,7 @@ namespace FreshMvvm
 
             pageModel.WireEvents(page);
             pageModel.CurrentPage = page;
-            pageModel.CoreMethods = new PageModelCoreMethods(page, pageModel);
+            pageModel.CoreMethods = new PageModelCoreMethods(page);
             pageModel.Init(initData);
             page.BindingContext = pageModel;
             return page;

@@ -16,12 +16,10 @@ namespace FreshMvvm
     public class PageModelCoreMethods : IPageModelCoreMethods
     {
         readonly Page currentPage;
-        readonly FreshBasePageModel currentPageModel;
 
-        public PageModelCoreMethods(Page currentPage, FreshBasePageModel pageModel)
+        public PageModelCoreMethods(Page currentPage)
         {
             this.currentPage = currentPage;
-            currentPageModel = pageModel;
         }
 
         public Task PushPageModel<T>(bool animate = true) where T : FreshBasePageModel => PushPageModel<T>(null, false, animate);
@@ -29,7 +27,6 @@ namespace FreshMvvm
         public async Task PushPageModel<T>(object data, bool modal = false, bool animate = true) where T : FreshBasePageModel
         {
             var page = FreshPageModelResolver.ResolvePageModel<T>(data);
-            page.GetModel().PreviousPageModel = currentPageModel;
             if (modal)
                 await currentPage.Navigation.PushModalAsync(new NavigationPage(page), animate);
             else

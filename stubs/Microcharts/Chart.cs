@@ -11,7 +11,6 @@ namespace Microcharts
     {
         public Entry(float value) { Value = value; }
         public float Value { get; }
-        public string Label { get; set; }
         public string ValueLabel { get; set; }
         public SKColor Color { get; set; } = SKColors.Black;
     }

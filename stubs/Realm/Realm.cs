@@ -28,8 +28,6 @@ namespace Realms
         }
 
         public string DatabasePath { get; }
-
-        public static RealmConfiguration DefaultConfiguration { get; set; }
     }
 
     public abstract class RealmObjectBase
@@ -59,7 +57,7 @@ namespace Realms
     {
     }
 
-    public class Realm : IDisposable
+    public class Realm
     {
         static readonly Dictionary<string, List<RealmObjectBase>> Files = new Dictionary<string, List<RealmObjectBase>>();
 
@@ -74,7 +72,7 @@ namespace Realms
 
         public static Realm GetInstance(RealmConfiguration config = null)
         {
-            var path = (config ?? RealmConfiguration.DefaultConfiguration ?? new RealmConfiguration()).DatabasePath;
+            var path = (config ?? new RealmConfiguration()).DatabasePath;
             lock (Files)
             {
                 if (!Files.TryGetValue(path, out var objects))
@@ -148,10 +146,6 @@ namespace Realms
         {
             lock (objects)
                 objects.Remove(obj);
-        }
-
-        public void Dispose()
-        {
         }
     }
 }

@@ -23,6 +23,7 @@ namespace JallaVio.Tests
             var rest = new RESTService(new RemoteRepository(properties), new LoginService(properties));
             AppService.Userstate = AppService.UserStates.NoRegistration;
             var registered = await rest.PostRegister(new RegistrationModel { Email = email, Password = password, ConfirmPassword = password, lng = "en" });
+            Assert.Equal("M02", registered.Code);
             AppService.UserId = registered.Id;
             Assert.Equal("M03", (await rest.GetConfirmMail(backend.MailedCode(email, "register"))).Code);
             return email;

@@ -33,23 +33,12 @@ namespace JallaVio.Tests
             return backend;
         }
 
-        static string NewEmail() => "user" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.com";
-
-        async Task Register(Backend backend, string email, string password)
-        {
-            var registered = await rest.PostRegister(new RegistrationModel { Email = email, Password = password, ConfirmPassword = password, lng = "en" });
-            Assert.Equal("M02", registered.Code);
-            AppService.UserId = registered.Id;
-            var confirmed = await rest.GetConfirmMail(backend.MailedCode(email, "register"));
-            Assert.Equal("M03", confirmed.Code);
-        }
-
         [Fact]
         public async Task A_registered_and_confirmed_user_logs_in_and_gets_the_live_games()
         {
             using var backend = Start();
-            var email = NewEmail();
-            await Register(backend, email, "Secret1");
+            var email = Accounts.NewEmail();
+            await Accounts.Confirmed(backend, email);
 
             await login.SetLoginData(email, "Secret1");
             Assert.True(await login.Login());
@@ -65,8 +54,8 @@ namespace JallaVio.Tests
         public async Task A_wrong_password_is_refused_with_an_alert_and_logs_out()
         {
             using var backend = Start();
-            var email = NewEmail();
-            await Register(backend, email, "Secret1");
+            var email = Accounts.NewEmail();
+            await Accounts.Confirmed(backend, email);
 
             await login.SetLoginData(email, "Wrong1");
             var loggingIn = login.Login();
@@ -81,7 +70,7 @@ namespace JallaVio.Tests
         public async Task A_wrong_code_does_not_confirm_the_account()
         {
             using var backend = Start();
-            var email = NewEmail();
+            var email = Accounts.NewEmail();
             var registered = await rest.PostRegister(new RegistrationModel { Email = email, Password = "Secret1", ConfirmPassword = "Secret1", lng = "en" });
             var code = backend.MailedCode(email, "register");
 
@@ -99,8 +88,8 @@ namespace JallaVio.Tests
         public async Task An_expired_access_token_is_renewed_by_the_refresh_token()
         {
             using var backend = Start("--AccessTokenSeconds", "2");
-            var email = NewEmail();
-            await Register(backend, email, "Secret1");
+            var email = Accounts.NewEmail();
+            await Accounts.Confirmed(backend, email);
             await login.SetLoginData(email, "Secret1");
             Assert.True(await login.Login());
             var firstToken = properties.GetProperty("access_token");

@@ -35,7 +35,7 @@ namespace JallaVio.Tests
             var folder = Path.GetDirectoryName(typeof(PhoneHost).Assembly.Location);
             context = new PhoneContext(folder);
             var type = context.LoadFromAssemblyPath(Path.Combine(folder, "Device.dll")).GetType("Phone.Phone");
-            phone = type.GetMethod("Start").Invoke(null, new object[] { DataFolder, language, false });
+            phone = type.GetMethod("Start").Invoke(null, new object[] { DataFolder, language });
         }
 
         object Call(string method, params object[] args) => phone.GetType().GetMethod(method).Invoke(phone, args);
