@@ -42,8 +42,9 @@ namespace JallaVio.Droid
             FFImageLoading.Forms.Platform.CachedImageRenderer.Init(true);
             
             // NoHistory plus Finish keeps the splash screen out of the back stack. Pressing back
-            // from the main screen therefore does not return here.
-            StartActivity(typeof(MainActivity));
+            // from the main screen therefore does not return here. The main activity gets this
+            // intent's extras (a tapped notification's data).
+            SimulateStartup();
             Finish();
 
             // Prevents flicker between activities
