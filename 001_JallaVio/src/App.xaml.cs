@@ -186,12 +186,10 @@ namespace JallaVio
 
         /// <summary>
         /// This returns the same two-letter tag that InitRegisterForTopic subscribes to, with "en"
-        /// for NotSet. Calling it also unsubscribes every language topic.
+        /// for NotSet.
         /// </summary>
         public static string GetLanguageSetting()
         {
-            InitDregisterForTopic();
-
             string tag = "en";
             switch (App.Language)
             {

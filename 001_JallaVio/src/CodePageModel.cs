@@ -94,9 +94,7 @@ namespace JallaVio
             // The loading overlay covers the request so that the resend cannot be triggered again
             // while it is in progress.
             Acr.UserDialogs.UserDialogs.Instance.ShowLoading("Loading...");
-            // This logs the same event name and values as a confirm attempt, so analytics cannot
-            // tell a resend apart from a confirm.
-            SendEvent("ConfrimCodeHandler", "GameType", "Confirm");
+            SendEvent("ReSendHandler", "GameType", "ReSend");
             CheckStatusModel result = await qc.PostResendRegister();
             Acr.UserDialogs.UserDialogs.Instance.HideLoading();
 

@@ -40,6 +40,12 @@ namespace JallaVio
 
         private GameItem selectedGameItem;
 
+        // Set once the badge found the session unusable and opened the setup page.
+        private bool setupOpened;
+
+        // The number of the newest auto reload timer; an older one stops on its next tick.
+        private int autoReloadTimer;
+
         public CombiTip2PageModel(IDatabase database, IRESTService restService, IUserDialogs userDialogs,
             IFavoritService favoritService, IBillingService billingService, ILastGoalStatsService lastGoalStatsService,
             IMinuteStatsService minuteStatsService) : base(favoritService, billingService, restService,
@@ -263,21 +269,24 @@ namespace JallaVio
 
         private void AutoLoadCounter() //Wird zu Beginn aufgerufen, wenn das Live Tip Screen im Memory ist
         {
-            // BadgeRefreshIntervall is used as a number of seconds. A network error stops the
-            // timer for good; nothing shown here restarts it.
+            // BadgeRefreshIntervall is used as a number of seconds. A network error, or the setup
+            // page opened below, stops the timer for good; nothing shown here restarts it.
             Device.StartTimer(new TimeSpan(0, 0, restConfig.BadgeRefreshIntervall), () =>
             {
-                if (App.NetworkError) return false;
+                if (App.NetworkError || setupOpened) return false;
 
                 // The fetch runs on a background task so the timer callback can return at once. A
                 // null result is taken to mean the session is unusable, so the app navigates to
-                // setup.
+                // setup, once and on the main thread.
                 Task.Run(async () =>
                 {
                     var result = await RESTService.GetMultiCheckCounter();
 
                     if (result == null)
-                        await CoreMethods.PushPageModel<SetupPageModel>(true);
+                    {
+                        setupOpened = true;
+                        Device.BeginInvokeOnMainThread(async () => await CoreMethods.PushPageModel<SetupPageModel>(true));
+                    }
                     else
                         Counter = Convert.ToString(result.Counter);
                 });
@@ -358,6 +367,9 @@ namespace JallaVio
                     }
                     catch (Exception ex)
                     {
+                        Task.Run(() => AnalyticsService.Report(ex));
+                        IsInitView = true;
+                        UserDialogs.Instance.HideLoading();
                     }
 
                     SelectedGameItem = null;
@@ -381,9 +393,8 @@ namespace JallaVio
             {
                 AutoReloadisEnabled = true; //schalter für automatischen neu laden
                 await LoadGamesList(); //lädt alle verfügbaren Spiele
-                // Each appearance starts another one-second timer. Because ViewIsDisappearing
-                // clears the flag, the old timer stops on its next tick, as long as the page is
-                // away for at least that tick.
+                // Each appearance starts another one-second timer; the old one stops on its next
+                // tick, as ViewIsDisappearing cleared the flag or this timer replaced it.
                 AutoLoadGamesList();
             }
 
@@ -427,9 +438,14 @@ namespace JallaVio
         {
             // With a one-second tick and RefreshIntervall = 30, a reload fires on every 31st tick,
             // because the counter counts 0 through 30 before it resets.
+            int timer = ++autoReloadTimer;
             Device.StartTimer(new TimeSpan(0, 0, 1),
                 () => //Zeitspanne vom 1 Sekunde. Ruft alle 1 Sekunde die folgende Methode auf
                 {
+                    // A timer started later takes over.
+                    if (timer != autoReloadTimer)
+                        return false;
+
                     //Wenn AutoReload false ist, Schaltet es den Timer aus.
                     if (!AutoReloadisEnabled || App.NetworkError)
                     {

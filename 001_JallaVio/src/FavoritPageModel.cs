@@ -58,6 +58,9 @@ namespace JallaVio
             }
         }
 
+        // The number of the newest auto reload timer; an older one stops on its next tick.
+        private int autoReloadTimer;
+
         private int autoReloadCounter { get; set; }
         public int AutoReloadCounter
         {
@@ -293,6 +296,8 @@ namespace JallaVio
 
                 var myCal = CultureInfo.InvariantCulture.Calendar; 
 
+                // The combinations and the singles are checked against the current time.
+                TimeStamp = DateTime.Now;
 
                 // Kombitipps
                 int index = 0;
@@ -372,9 +377,6 @@ namespace JallaVio
                 // einmalige Spiele
                 FavModel = new FavoritGameListModel();
                 FavModel.Header = TranslationTables.Translate("FavoritHeadline");
-
-                // The singles are checked against the current time.
-                TimeStamp = DateTime.Now;
 
                 // Unlike the combinations, singles use the server objects themselves rather than
                 // copies. FindLast takes the last entry if an id appears more than once.
@@ -548,8 +550,13 @@ namespace JallaVio
         /// </summary>
         private void AutoLoadGamesList()
         {
+            int timer = ++autoReloadTimer;
             Device.StartTimer(new TimeSpan(0, 0, 1), () =>
             {
+                // A timer started later takes over.
+                if (timer != autoReloadTimer)
+                    return false;
+
                 // A network error or a disabled flag stops the timer for good. It starts again
                 // only through a new "LoadFavoritGames" message.
                 if (!AutoReloadisEnabled || App.NetworkError)
@@ -606,9 +613,9 @@ namespace JallaVio
                         // only save to cache if there's no network error
                         if (!App.NetworkError)
                         {
-                            // An empty server result clears the cache, so an old list is not
-                            // served again later.
-                            if (liveGameItems.Count > 0)
+                            // An empty or missing server result clears the cache, so an old list
+                            // is not served again later.
+                            if (liveGameItems?.Count > 0)
                             {
                                 CacheManager.SaveToCache(cacheKeyName, JsonConvert.SerializeObject(liveGameItems));
                             }

@@ -112,6 +112,9 @@ namespace JallaVio
             }
         }
 
+        // The number of the newest auto reload timer; an older one stops on its next tick.
+        private int autoReloadTimer;
+
         private int autoReloadCounter { get; set; }
         public int AutoReloadCounter
         {
@@ -140,8 +143,7 @@ namespace JallaVio
                     UserDialogs.Instance.ShowLoading("Loading...");
                     SendEvent("Autoreload", "ScreenName", "GameDetailSite");
 
-                    // LoadGamesList hides the loading dialog only after a successful fetch, and
-                    // does nothing while offline.
+                    // LoadGamesList hides the loading dialog, also when it fails or is offline.
                     await LoadGamesList();
                 });
             }
@@ -607,6 +609,7 @@ namespace JallaVio
             {
                 Task.Run(() => AnalyticsService.Report(ex));
                 Console.WriteLine("Error navigation to Privacy page: " + ex.Message);
+                UserDialogs.Instance.HideLoading();
             }
 
         }
@@ -672,9 +675,8 @@ namespace JallaVio
                     var singleGames = favoritService.GetSingleGames();
                     List<string> gameIdList = new List<string>();
                     singleGames.ForEach(item => gameIdList.Add(item.key));
-                    // The favourite check looks for the first stored key that contains the game id
-                    // as a substring. It does not test for equality.
-                    var id = gameIdList.FirstOrDefault(stringToCheck => stringToCheck.Contains(gameDetailItem.Id));
+                    // The favourite check looks for the first stored key that equals the game id.
+                    var id = gameIdList.FirstOrDefault(stringToCheck => stringToCheck == gameDetailItem.Id);
 
                     // The loading dialog is hidden once the detail and the favourites have been
                     // read, before the view is filled.
@@ -782,6 +784,10 @@ namespace JallaVio
                 Task.Run(() => AnalyticsService.Report(ex));
 				Console.WriteLine(ex.ToString());
             }
+            finally
+            {
+                UserDialogs.Instance.HideLoading();
+            }
         }
 
         protected override void ViewIsAppearing(object sender, System.EventArgs e)
@@ -867,8 +873,13 @@ namespace JallaVio
         {
             // The callback fires once a second. Returning false ends this timer for good, and it
             // only starts again through another AutoLoadGamesList call.
+            int timer = ++autoReloadTimer;
             Device.StartTimer(new TimeSpan(0, 0, 1), () =>
             {
+                // A timer started later takes over.
+                if (timer != autoReloadTimer)
+                    return false;
+
                 // The timer stops when auto reload is switched off or a network error is flagged.
                 // Clearing the flag here makes ReloadDetailCommand start a new timer the next time
                 // it runs.
@@ -903,7 +914,7 @@ namespace JallaVio
                 List<Model.StatItems_Lineup> statItems_Lineups = new List<Model.StatItems_Lineup>();
 
                 // Each home starter adds one row, and each row adds 21 to the list height.
-                foreach (Startinglineup startinglineup in gameDetailItem.Lineup.Home?.Startinglineup)
+                foreach (Startinglineup startinglineup in gameDetailItem.Lineup.Home?.Startinglineup ?? new List<Startinglineup>())
                 {
                     Model.StatItems_Lineup statItems_Lineup = new Model.StatItems_Lineup
                     {
@@ -969,7 +980,7 @@ namespace JallaVio
                 LineupSubstitutesListViewHeight = 0;
                 List<Model.StatItems_Lineup> substitutionLineups = new List<Model.StatItems_Lineup>();
 
-                foreach (Startinglineup substitute in gameDetailItem.Lineup.Home?.Substitutes)
+                foreach (Startinglineup substitute in gameDetailItem.Lineup.Home?.Substitutes ?? new List<Startinglineup>())
                 {
                     Model.StatItems_Lineup substitutionLineup = new Model.StatItems_Lineup
                     {

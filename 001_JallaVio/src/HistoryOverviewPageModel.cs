@@ -327,14 +327,14 @@ namespace JallaVio
                     if (!CacheManager.IsCacheValid(CacheStr.HistoryGames.ToString(), restConfig.CacheTimeHistoryGames))
                     {
                         liveGameItems = await RESTService.GetHistoryGames();
-                        // A null response opens the setup page, yet the null is still returned and
-                        // cached when no network error is flagged.
+                        // A null response opens the setup page; the null is still returned, but
+                        // not cached.
                         if (liveGameItems == null)
                             await CoreMethods.PushPageModel<SetupPageModel>(true);
 
-                        // Only a response without a network error overwrites the cache, so a
+                        // Only a list received without a network error overwrites the cache, so a
                         // failed call keeps older cached data.
-                        if (!App.NetworkError)
+                        if (!App.NetworkError && liveGameItems != null)
                         {
                             CacheManager.SaveToCache(CacheStr.HistoryGames.ToString(), JsonConvert.SerializeObject(liveGameItems));
                             Console.WriteLine("===============================");

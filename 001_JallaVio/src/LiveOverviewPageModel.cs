@@ -57,6 +57,9 @@ namespace JallaVio
             }
         }
 
+        // The number of the newest auto reload timer; an older one stops on its next tick.
+        private int autoReloadTimer;
+
         private int autoReloadCounter { get; set; }
 
         public int AutoReloadCounter
@@ -587,10 +590,8 @@ namespace JallaVio
 
                 items.ForEach(item =>
                 {
-                    // The match is a substring test: a favourite key counts if it merely contains
-                    // the game id, so an id that is part of a longer key also marks the game as
-                    // favourite.
-                    if (gameIdList.FirstOrDefault(stringToCheck => stringToCheck.Contains(item.Id)) != null)
+                    // A game is a favourite when a stored key equals its id.
+                    if (gameIdList.FirstOrDefault(stringToCheck => stringToCheck == item.Id) != null)
                     {
                         item.IsFavoritActive = true;
                         item.FavoriteImageSource = imageSourceActive;
@@ -622,8 +623,13 @@ namespace JallaVio
             // Ticks once per second; RefreshIntervall is therefore counted in seconds. With an
             // interval of 30 the list reloads about every 31 ticks, since the tick that resets the
             // counter does not increment it.
+            int timer = ++autoReloadTimer;
             Device.StartTimer(new TimeSpan(0, 0, 1), () =>
             {
+                // A timer started later takes over.
+                if (timer != autoReloadTimer)
+                    return false;
+
                 // Returning false stops this timer for good, and AutoReloadisEnabled is reset so
                 // the next refresh command or appearance starts a new timer.
                 if (AutoReloadisEnabled == false || App.NetworkError == true)

@@ -487,9 +487,8 @@ namespace JallaVio
                         }
                         if (found)
                         {
-                            // A game counts as a favourite when any stored key contains its id as
-                            // a substring, not only when the key equals the id.
-                            var tempString = gameIdList.FirstOrDefault(stringToCheck => stringToCheck.Contains(item.Id));
+                            // A game counts as a favourite when a stored key equals its id.
+                            var tempString = gameIdList.FirstOrDefault(stringToCheck => stringToCheck == item.Id);
                             if(tempString != null){
                                 item.IsFavoritActive = true;
                                 item.FavoriteImageSource = imageSourceActive;
@@ -605,6 +604,7 @@ namespace JallaVio
             {
                 var t1 = Task.Run(() => AnalyticsService.Report(ex));
                 Console.WriteLine(ex.ToString());
+                liveGameItems = new List<GameItem>();
             }
 
             return liveGameItems;

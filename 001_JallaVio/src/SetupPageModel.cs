@@ -109,9 +109,10 @@ namespace JallaVio
 
             //Setp 1: Save userinput in config for login service
             SendEvent("LoginHandler", "GameType", "Login");
-            // An invalid address returns here without hiding the loading dialog opened above.
+            // An invalid address returns here, after hiding the loading dialog opened above.
             if (!await Helper.ValidateEmail.IsValidEmail(UserName))
             {
+                UserDialogs.Instance.HideLoading();
                 return;
             }
             await loginService.SetLoginData(UserName, Password);

@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using EvteFen.Model.Json;
 using EvteFen.Services;
@@ -88,6 +90,8 @@ namespace JallaVio.Tests
             phone.Do("type Password Wrong1");
             Assert.Contains("Incorrect e-mail or password.", phone.Do("tap Log in"));
             phone.Do("tap OK");
+            // The password is not kept in the phone's storage.
+            Assert.DoesNotContain("Wrong1", File.ReadAllText(Directory.GetFiles(phone.DataFolder, "PropertyStore.forms", SearchOption.AllDirectories).Single()));
             phone.Do("type Password Secret1");
             var screen = phone.Do("tap Log in");
 

@@ -98,12 +98,13 @@ namespace JallaVio.Tests
             Assert.False(backend.Logged("PUSH match=7102 type=1"));
         }
 
-        /// <summary>A backend that answers every call with the one game detail.</summary>
+        /// <summary>A backend that answers every call with the one game detail, or with nothing.</summary>
         public class OneGame : DispatchProxy
         {
             public GameDetailItem Detail;
 
-            protected override object Invoke(MethodInfo method, object[] args) => Task.FromResult(Detail);
+            protected override object Invoke(MethodInfo method, object[] args)
+                => typeof(Task).GetMethod(nameof(Task.FromResult)).MakeGenericMethod(method.ReturnType.GetGenericArguments()).Invoke(null, new object[] { Detail });
         }
 
         sealed class Detail : GameDetailPageModel
@@ -178,6 +179,17 @@ namespace JallaVio.Tests
                     ("0", "0", 400d, true, false, App.StatTeamsComparisonType.Empty),
                 },
                 rows.Select(r => (r.HomeValue, r.AwayValue, r.PercentageValueHome, r.BarShowHome, r.BarShowAway, r.StatType)));
+        }
+
+        [Fact]
+        public void A_detail_that_the_backend_does_not_answer_hides_the_loading_dialog()
+        {
+            FormsPlatform.Ensure();
+            UserDialogs.Instance.ShowLoading("Loading...");
+
+            new Detail(DispatchProxy.Create<IRESTService, OneGame>()).Load().Wait();
+
+            Assert.Null(((UserDialogsImpl)UserDialogs.Instance).LoadingTitle);
         }
 
         static List<Startinglineup> Players(string side, int count)

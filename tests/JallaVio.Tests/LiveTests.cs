@@ -1,12 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
 using EvteFen.Model.Login;
 using EvteFen.Services;
 using JallaVio.DataTemplates.GameOverview;
+using JallaVio.Interfaces;
 using JallaVio.Model.REST;
 using JallaVio.Model.REST.DynamicContent;
 using JallaVio.Services;
@@ -95,6 +97,17 @@ namespace JallaVio.Tests
             FormsPlatform.Ensure();
         }
 
+        [Fact]
+        public void A_search_whose_server_answer_fails_shows_no_results()
+        {
+            var nothing = DispatchProxy.Create<IRESTService, DetailTests.OneGame>();
+            var search = new SearchPageModel(new RealmDatabaseService(), nothing, null, null, new LastGoalStatsService(), new MinuteStatsService());
+
+            search.SearchText = "rovers";
+
+            Assert.True(search.IsVisibleNoFilteredListView);
+        }
+
         static LiveOverviewPageModel LivePageModel()
         {
             var properties = new PropertiesService();
@@ -135,15 +148,18 @@ namespace JallaVio.Tests
             Assert.False(premium.IsVisiblePurchaseBanner);
         }
 
-        /// <summary>The card of a running game as the live list's template selector prepares it.</summary>
-        static GameItem Card(AppService.PurchaseStates state, long minute, long home, long away)
+        /// <summary>
+        /// The card of a running game as the live list's template selector prepares it; a game
+        /// without a minute has no timer, and one without a notified minute no notification.
+        /// </summary>
+        static GameItem Card(AppService.PurchaseStates state, long? minute, long home, long away, string notifiedMinute = "72")
         {
             AppService.PurchaseSate = state;
             var game = new GameItem
             {
-                Id = "1", Time_Status = "1", Ss = "0-0", Timer = new TimerModel { Tm = minute },
+                Id = "1", Time_Status = "1", Ss = "0-0", Timer = minute == null ? null : new TimerModel { Tm = minute.Value },
                 CalculationAppView = new CalculationViewModel { TotalPercentHome = home, TotalPercentAway = away },
-                Notification = new NotificationModel { notificationIsSendMinute = "72" },
+                Notification = notifiedMinute == null ? null : new NotificationModel { notificationIsSendMinute = notifiedMinute },
                 Standing = new StandingArrayModel(),
             };
             new HomeAwayGameSelector().SelectTemplate(game, new ListView { ItemsSource = new List<GameItem> { game } });
@@ -164,11 +180,14 @@ namespace JallaVio.Tests
             Assert.Equal("Checking result", late.BoxCalculationText);
 
             Assert.Equal("Tip 72'", Card(AppService.PurchaseStates.Premium, 75, 100, 0).BoxHomePercentageValue);
+            var unnotified = Card(AppService.PurchaseStates.Premium, 75, 100, 0, notifiedMinute: null);
+            Assert.Equal(("Tip", "100"), (unnotified.BoxHomePercentageValue, unnotified.PercendReal));
+            Assert.Equal("Analysing...", Card(AppService.PurchaseStates.Premium, null, 75, 0).GameAnalyse);
             Assert.Equal("Too early for an analysis", Card(AppService.PurchaseStates.Premium, 10, 75, 0).BoxCalculationText);
 
             var light = Card(AppService.PurchaseStates.Light, 30, 75, 0);
             Assert.Equal("Premium only", light.BoxCalculationText);
-            Assert.Null(light.BoxHomePercentageValue);
+            Assert.Equal("", light.BoxHomePercentageValue);
         }
     }
 }

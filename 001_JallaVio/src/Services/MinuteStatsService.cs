@@ -96,7 +96,7 @@ namespace JallaVio.Services
 
         public void Clear()
         {
-            MatchIds.Clear();
+            minStatsModel.MinStatsGames.Clear();
         }
     }
 }

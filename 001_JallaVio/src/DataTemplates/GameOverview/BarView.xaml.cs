@@ -60,8 +60,18 @@ namespace JallaVio.DataTemplates.GameOverview {
 		}
 
 		private bool runAni = true;
+		private bool aniRunning;
+
+		// Leaving the parent ends the animation loop; a new parent starts it again.
+		protected override void OnParentSet() {
+			base.OnParentSet();
+			runAni = Parent != null;
+			if (runAni && !aniRunning)
+				StartAnimation();
+		}
 
 		private async void StartAnimation() {
+			aniRunning = true;
 			ColorTypeConverter converter = new ColorTypeConverter();
 			maxWidth = 0;
 			double widthPixel1 = 0;
@@ -75,9 +85,9 @@ namespace JallaVio.DataTemplates.GameOverview {
 
 			while (runLoop) {
 				await Task.Delay(100);
-				// While runAni is false the loop keeps waiting without updating anything.
+				// Once the view has left its parent the loop ends.
 				if (!runAni)
-					continue;
+					break;
 				Color myBox = new Color();
 				int diff = 0;
 				double percentable = 0;
@@ -149,6 +159,11 @@ namespace JallaVio.DataTemplates.GameOverview {
 						// maxWidth and the real percentage is shown instead of the jittered one.
 						if (percentable >= maxWidth) {
 							percentable = maxWidth;
+							percentageShown = percentageReal;
+						}
+						// A jitter that would take the value to zero or below shows the real one.
+						if (percentageShown <= 0) {
+							percentable = widthPixelReal1;
 							percentageShown = percentageReal;
 						}
 
@@ -227,6 +242,7 @@ namespace JallaVio.DataTemplates.GameOverview {
 					await Task.Delay(200);
 				}
 			}
+			aniRunning = false;
 		}
 	}
 }

@@ -467,12 +467,11 @@ namespace JallaVio.DataTemplates.GameOverview
                         }
 
                         //79
-                        if (game.Timer.Tm >= 79 && game.Time_Status != "3" && (int)game.CalculationAppView.TotalPercentHome < 100 && (int)game.CalculationAppView.TotalPercentAway < 100)
+                        if (game.Timer?.Tm >= 79 && game.Time_Status != "3" && (int)game.CalculationAppView.TotalPercentHome < 100 && (int)game.CalculationAppView.TotalPercentAway < 100)
                         {
                             // From minute 79 on, a running game whose tips have not reached 100 is
-                            // marked red and shows the "result being checked" text. Timer is
-                            // dereferenced here without a null check, unlike the minute text
-                            // above.
+                            // marked red and shows the "result being checked" text. A game without
+                            // a timer has no minute, as for the minute text above.
                             game.CellBalkenColor = "red";
 
                             //Ergebniss wird geprüft
@@ -533,14 +532,14 @@ namespace JallaVio.DataTemplates.GameOverview
                 {
                     game.BoxHomePercentageValue = totalPercentHome.ToString("00") + " %";
                 }
+                else { game.BoxHomePercentageValue = string.Empty; }
 
                 // Exactly 100 shows the recommendation text, with the notification minute appended
-                // when it is known. Notification is read here without the null check used further
-                // down.
+                // when it is known.
                 if (totalPercentHome == 100)
                 {
                     game.BoxHomePercentageValue = TranslationTables.Translate("Recommendation");
-                    if (game.Notification.notificationIsSendMinute != null)
+                    if (game.Notification?.notificationIsSendMinute != null)
                     {
                         game.BoxHomePercentageValue = TranslationTables.Translate("Recommendation") + " " + game.Notification.notificationIsSendMinute + "'";
                     }
@@ -556,7 +555,7 @@ namespace JallaVio.DataTemplates.GameOverview
                 if (totalPercentAway == 100)
                 {
                     game.BoxAwayPercentageValue = TranslationTables.Translate("Recommendation");
-                    if (game.Notification.notificationIsSendMinute != null)
+                    if (game.Notification?.notificationIsSendMinute != null)
                     {
                         game.BoxAwayPercentageValue = TranslationTables.Translate("Recommendation") + " " + game.Notification.notificationIsSendMinute + "'"; ;
                     }
@@ -600,7 +599,7 @@ namespace JallaVio.DataTemplates.GameOverview
 
                 game.GameAnalyse = TranslationTables.Translate("GameAnalyse");
                 // Before minute 15 the early-game analysis text is used instead.
-                if (game.Timer.Tm < 15)
+                if (game.Timer?.Tm < 15)
                 {
                     game.GameAnalyse = TranslationTables.Translate("GameAnalyse20");
                 }
@@ -1316,7 +1315,7 @@ namespace JallaVio.DataTemplates.GameOverview
 
                 // Runs last, so before minute 15 of a running game this early-analysis text and
                 // its red font replace whatever the premium block set.
-                if (game.Timer.Tm < 15 && game.Time_Status != "3")
+                if (game.Timer?.Tm < 15 && game.Time_Status != "3")
                 {
                     game.IsVisibleAlgorithmus = true;
                     game.IsVisibleGameAnalyse79 = false;

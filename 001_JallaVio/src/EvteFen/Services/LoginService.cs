@@ -25,6 +25,8 @@ namespace EvteFen.Services
 
 
 		private bool isLoggedIn = false;
+		// The password typed for the next login; it is kept in memory only, never in the stored properties.
+		private string password;
 		private HttpClientHandler clientHandler = new HttpClientHandler();
 
 		RestConfig restConfig = new RestConfig();
@@ -42,7 +44,7 @@ namespace EvteFen.Services
 			{
 				this.isLoggedIn = false;
 				clientHandler = new HttpClientHandler();
-				HttpClient httpClient = new HttpClient(clientHandler);
+				using HttpClient httpClient = new HttpClient(clientHandler);
 
 				string requestUrl = System.Web.HttpUtility.HtmlDecode(restConfig.Domain + restConfig.RouteLogin);
 				httpClient.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue(restConfig.ContentTypeJson));
@@ -50,7 +52,7 @@ namespace EvteFen.Services
 				httpClient.DefaultRequestHeaders.Add("client_secret", restConfig.ClientSecret);
 				httpClient.DefaultRequestHeaders.Add("x-api-version", restConfig.XApiVersionLogin);
 				
-				StringContent content = new StringContent(JsonConvert.SerializeObject(new LoginModel() {Username= propertiesService.GetProperty("username") ,Password= propertiesService.GetProperty("Password") }), Encoding.UTF8, "application/json");
+				StringContent content = new StringContent(JsonConvert.SerializeObject(new LoginModel() {Username= propertiesService.GetProperty("username") ,Password= password }), Encoding.UTF8, "application/json");
 
 				HttpResponseMessage response = await httpClient.PostAsync(requestUrl, content);
 
@@ -59,14 +61,14 @@ namespace EvteFen.Services
 					var res = await response.Content.ReadAsStringAsync();
 					await SaveResponseLoginData(res);
 					await this.UpdateUserState(AppService.UserStates.LoggedIn);
-					propertiesService.RemoveProperty("Password");
+					password = null;
 
 					this.isLoggedIn = true;
 					isOk = true;
 				}
 				else
 				{
-					if (string.IsNullOrWhiteSpace(propertiesService.GetProperty("Password")))
+					if (string.IsNullOrWhiteSpace(password))
 					{ 
 						this.LoginIsNeeded.OnNext(true);
 					}
@@ -80,8 +82,9 @@ namespace EvteFen.Services
 			{
 				return isOk;
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
+				Task.Run(() => AnalyticsService.Report(ex));
 			}
 
 			if (isOk)
@@ -167,7 +170,7 @@ namespace EvteFen.Services
 			try
 			{
 				clientHandler = new HttpClientHandler();
-				HttpClient httpClient = new HttpClient(clientHandler);
+				using HttpClient httpClient = new HttpClient(clientHandler);
 
 				string requestUrl = System.Web.HttpUtility.HtmlDecode(restConfig.Domain + restConfig.RouteRefreshToken);
 				httpClient.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue(restConfig.ContentTypeJson));
@@ -216,7 +219,7 @@ namespace EvteFen.Services
 			{
 
 				propertiesService.SetProperty("username", result.LoginText);
-				propertiesService.SetProperty("Password", result.Password);
+				password = result.Password;
 				await propertiesService.Save();
 				isSucess = await this.Login();
 			}
@@ -273,7 +276,7 @@ namespace EvteFen.Services
 		{
 			bool returnValue = true;
 			
-			if(propertiesService.GetProperty("username") == ""  || propertiesService.GetProperty("Password") == "")
+			if(propertiesService.GetProperty("username") == ""  || string.IsNullOrEmpty(password))
 			{
 				returnValue = false;
 				this.LoginIsNeeded.OnNext(true);
@@ -303,7 +306,7 @@ namespace EvteFen.Services
 			}
 
 			DateTime expireDate = DateTime.Parse(expire_date_str);
-			if (DateTime.UtcNow >= expireDate)
+			if (DateTime.UtcNow >= expireDate.ToUniversalTime())
 			{
 				this.isLoggedIn = false;
 				return this.isLoggedIn;
@@ -333,14 +336,14 @@ namespace EvteFen.Services
 			propertiesService.RemoveProperty("refresh_token");
 			propertiesService.RemoveProperty("expires_in");
 			propertiesService.RemoveProperty("expire_date");
-			propertiesService.RemoveProperty("Password");
+			propertiesService.RemoveProperty("expire_access_token_date");
 			await propertiesService.Save();
 		}
 
 		public async Task SetLoginData(string username, string password)
 		{
 			propertiesService.SetProperty("username", username.ToLower());
-			propertiesService.SetProperty("Password", password);
+			this.password = password;
 			await LoadOrGeneradeDeviceUuid();
 			await propertiesService.Save();
 		}

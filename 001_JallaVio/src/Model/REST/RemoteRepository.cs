@@ -24,8 +24,8 @@ namespace JallaVio.Model.REST
         // Networking
         HttpClient httpClient = new HttpClient();
         /// <summary>
-        /// Replaced by a fresh handler on every request, so this initial instance is only used if
-        /// no request has been made yet.
+        /// Each request builds its own handler and client, so requests running at the same time
+        /// share neither.
         /// </summary>
         HttpClientHandler clientHandler = new HttpClientHandler();
         readonly RestConfig restConfig = new RestConfig();
@@ -81,11 +81,11 @@ namespace JallaVio.Model.REST
                 {
                     httpContent = new StringContent(data, Encoding.UTF8, "application/json");
                 }
-                clientHandler = new HttpClientHandler();
+                var clientHandler = new HttpClientHandler();
 
                 // Each call builds and disposes its own client, so the default headers added below
                 // start empty and are never added twice.
-                using (httpClient = new HttpClient(clientHandler))
+                using (var httpClient = new HttpClient(clientHandler))
                 {
                     // HttpTimeout is read as milliseconds; a value of 30000 gives a 30 second
                     // timeout, and expiry lands in the catch as a network error.
@@ -168,9 +168,9 @@ namespace JallaVio.Model.REST
                 if (httpContent == null)
                     return "";
 
-                clientHandler = new HttpClientHandler();
+                var clientHandler = new HttpClientHandler();
 
-                using (httpClient = new HttpClient(clientHandler))
+                using (var httpClient = new HttpClient(clientHandler))
                 {
                     httpClient.Timeout = TimeSpan.FromMilliseconds(restConfig.HttpTimeout);
 
@@ -227,9 +227,9 @@ namespace JallaVio.Model.REST
                 if (httpContent == null)
                     return "";
 
-                clientHandler = new HttpClientHandler();
+                var clientHandler = new HttpClientHandler();
 
-                using (httpClient = new HttpClient(clientHandler))
+                using (var httpClient = new HttpClient(clientHandler))
                 {
                     httpClient.Timeout = TimeSpan.FromMilliseconds(restConfig.HttpTimeout);
 
@@ -291,9 +291,9 @@ namespace JallaVio.Model.REST
                 if (httpContent == null)
                     return "";
 
-                clientHandler = new HttpClientHandler();
+                var clientHandler = new HttpClientHandler();
 
-                using (httpClient = new HttpClient(clientHandler))
+                using (var httpClient = new HttpClient(clientHandler))
                 {
                     httpClient.Timeout = TimeSpan.FromMilliseconds(restConfig.HttpTimeout);
 
