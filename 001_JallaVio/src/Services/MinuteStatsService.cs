@@ -18,7 +18,6 @@ namespace JallaVio.Services
         }
 
         MinStatsModel minStatsModel = new MinStatsModel();
-        List<string> MatchIds = new List<string>();
 
         public bool check(string matchId)
         {

@@ -21,13 +21,8 @@ namespace JallaVio.Model.REST
     /// </summary>
     public class RemoteRepository : IRemoteRepository
     {
-        // Networking
-        HttpClient httpClient = new HttpClient();
-        /// <summary>
-        /// Each request builds its own handler and client, so requests running at the same time
-        /// share neither.
-        /// </summary>
-        HttpClientHandler clientHandler = new HttpClientHandler();
+        // Networking: each request builds its own handler and client, so requests running at the
+        // same time share neither.
         readonly RestConfig restConfig = new RestConfig();
 
         // iOc
