@@ -497,7 +497,6 @@ namespace JallaVio
                 {
                     try
                     {
-                        var id = matchID;
                         // Nothing happens unless Init has supplied both a match id and the
                         // navigation item.
                         if (!String.IsNullOrWhiteSpace(matchID) && LiveGameItemParam != null)
@@ -848,11 +847,11 @@ namespace JallaVio
 
             try
             {
-                var g = initData as GameItem;
+                var gameItem = initData as GameItem;
 
-                if (g != null)
+                if (gameItem != null)
                 {
-                    LiveGameItemParam = g;
+                    LiveGameItemParam = gameItem;
                 }
 
                 if (LiveGameItemParam != null)
@@ -1233,9 +1232,9 @@ namespace JallaVio
                         // and 2 give a sum of 8, so home is 75 and away is 25. When both values
                         // are 0 the sum is 0, and the width worked out here is replaced further
                         // down.
-                        long theValue = gameDetailItem.Stats[key][0] + gameDetailItem.Stats[key][1];
-                        valueHome = (100d / theValue) * gameDetailItem.Stats[key][0];
-                        valueAway = (100d / theValue) * gameDetailItem.Stats[key][1];
+                        long sum = gameDetailItem.Stats[key][0] + gameDetailItem.Stats[key][1];
+                        valueHome = (100d / sum) * gameDetailItem.Stats[key][0];
+                        valueAway = (100d / sum) * gameDetailItem.Stats[key][1];
                     }
 
                     // The bar is sized from the larger share, whichever side holds it. For

@@ -26,8 +26,8 @@ namespace JallaVio.DataTemplates.GameOverview {
 		private int maxWaitAni = 1500;
 
 		private async void BallAnimation() {
-			int maxWaitAniTemp = 0;
-			int minWaitAniTemp = 0;
+			int waitDuration = 0;
+			int aniDuration = 0;
 			while (true) {
 				while (maxWidth > 0 && runBallAni) {
 					LabelBall.IsVisible = true;
@@ -37,22 +37,22 @@ namespace JallaVio.DataTemplates.GameOverview {
 					double labelBallMax = maxWidth - 20;
 					double halfLabelBallMax = labelBallMax / 2;
 					
-					minWaitAniTemp = rnd.Next(minWaitBallAni, maxWaitBallAni);
-					maxWaitAniTemp = rnd.Next(minWaitAni, maxWaitAni);
+					aniDuration = rnd.Next(minWaitBallAni, maxWaitBallAni);
+					waitDuration = rnd.Next(minWaitAni, maxWaitAni);
 
 					LabelBall.Rotation = 0;
 					// The spin is not awaited and lasts both moves, turning six times in each
 					// direction.
-					LabelBall.RotateTo(-360 * 6, (uint)(minWaitAniTemp * 2), Easing.Linear);
-					await LabelBall.TranslateTo(-halfLabelBallMax, -20, (uint)minWaitAniTemp, Easing.SinIn);
-					await LabelBall.TranslateTo(-labelBallMax, 0, (uint)minWaitAniTemp, Easing.SinOut);
-					await Task.Delay(maxWaitAniTemp);
+					LabelBall.RotateTo(-360 * 6, (uint)(aniDuration * 2), Easing.Linear);
+					await LabelBall.TranslateTo(-halfLabelBallMax, -20, (uint)aniDuration, Easing.SinIn);
+					await LabelBall.TranslateTo(-labelBallMax, 0, (uint)aniDuration, Easing.SinOut);
+					await Task.Delay(waitDuration);
 
 					LabelBall.Rotation = 0;
-					LabelBall.RotateTo(360 * 6, (uint)(minWaitAniTemp * 2), Easing.Linear);
-					await LabelBall.TranslateTo(-halfLabelBallMax, -20, (uint)minWaitAniTemp, Easing.SinIn);
-					await LabelBall.TranslateTo(0, 0, (uint)minWaitAniTemp, Easing.SinOut);
-					await Task.Delay(maxWaitAniTemp);
+					LabelBall.RotateTo(360 * 6, (uint)(aniDuration * 2), Easing.Linear);
+					await LabelBall.TranslateTo(-halfLabelBallMax, -20, (uint)aniDuration, Easing.SinIn);
+					await LabelBall.TranslateTo(0, 0, (uint)aniDuration, Easing.SinOut);
+					await Task.Delay(waitDuration);
 				}
 				LabelBall.IsVisible = false;
 				await Task.Delay(200);
@@ -75,22 +75,22 @@ namespace JallaVio.DataTemplates.GameOverview {
 			ColorTypeConverter converter = new ColorTypeConverter();
 			maxWidth = 0;
 			double widthPixel1 = 0;
-			double widthPixelReal1 = 0;
+			double widthPixelReal = 0;
 			int percentageReal = 0;
 			bool runLoop = true;
 			
 			int waitCounterNext = rnd.Next(20, 40);
-			int minWaitAniTemp = 0;
-			int maxWaitAniTemp = 0;
+			int aniDuration = 0;
+			int waitDuration = 0;
 
 			while (runLoop) {
 				await Task.Delay(100);
 				// Once the view has left its parent the loop ends.
 				if (!runAni)
 					break;
-				Color myBox = new Color();
+				Color barColor = new Color();
 				int diff = 0;
-				double percentable = 0;
+				double shownWidth = 0;
 				int percentageShown = 0;
 
 				// Values are kept from the last tick while the labels are blank, so the bar keeps
@@ -100,7 +100,7 @@ namespace JallaVio.DataTemplates.GameOverview {
 				if (!string.IsNullOrWhiteSpace(LabelPixel1.Text) && !string.IsNullOrWhiteSpace(LabelPixelReal.Text)
 					&& !string.IsNullOrWhiteSpace(LabelPercendReal.Text)) {
 					widthPixel1 = double.Parse(LabelPixel1.Text);
-					widthPixelReal1 = double.Parse(LabelPixelReal.Text);
+					widthPixelReal = double.Parse(LabelPixelReal.Text);
 					percentageReal = int.Parse(LabelPercendReal.Text);
 				}
 
@@ -123,10 +123,10 @@ namespace JallaVio.DataTemplates.GameOverview {
 
 				// A bar filled to the full width uses the brighter palette; both palettes have the
 				// same length, so colorIndex stays in range for either.
-				if (maxWidth > widthPixelReal1)
-					myBox = (Color)converter.ConvertFromInvariantString(colors[colorIndex]);
+				if (maxWidth > widthPixelReal)
+					barColor = (Color)converter.ConvertFromInvariantString(colors[colorIndex]);
 				else {
-					myBox = (Color)converter.ConvertFromInvariantString(colors100[colorIndex]);
+					barColor = (Color)converter.ConvertFromInvariantString(colors100[colorIndex]);
 				}
 					
 
@@ -139,40 +139,40 @@ namespace JallaVio.DataTemplates.GameOverview {
 					waitCounter = 0;
 					waitCounterNext = rnd.Next(20, 40);
 
-					if (widthPixelReal1 > 0 && maxWidth > 0 && widthPixelReal1 > 0
-						&& widthPixelReal1 < maxWidth && percentageReal > 0) {
+					if (widthPixelReal > 0 && maxWidth > 0 && widthPixelReal > 0
+						&& widthPixelReal < maxWidth && percentageReal > 0) {
 						runBallAni = false; 
 						// Any jitter that would reach 100 is held at 99 % so a running tip never
 						// shows as certain.
 						if ((percentageReal + diff) >= 100) {
-							percentable = widthPixel1 * 99;
+							shownWidth = widthPixel1 * 99;
 							percentageShown = 99;
 						} else {
 							// The jittered width is computed from the real width plus diff steps
 							// of one percent, e.g. real 300, one percent 5, diff -3 gives 285
 							// pixels for the shown value.
-							percentable = widthPixelReal1 + widthPixel1 * diff;
+							shownWidth = widthPixelReal + widthPixel1 * diff;
 							percentageShown = percentageReal + diff;
 						}
 
 						// If the jittered width would reach the full bar, the width is clamped to
 						// maxWidth and the real percentage is shown instead of the jittered one.
-						if (percentable >= maxWidth) {
-							percentable = maxWidth;
+						if (shownWidth >= maxWidth) {
+							shownWidth = maxWidth;
 							percentageShown = percentageReal;
 						}
 						// A jitter that would take the value to zero or below shows the real one.
 						if (percentageShown <= 0) {
-							percentable = widthPixelReal1;
+							shownWidth = widthPixelReal;
 							percentageShown = percentageReal;
 						}
 
-						boxView.WidthRequest = double.Parse(percentable.ToString());
+						boxView.WidthRequest = double.Parse(shownWidth.ToString());
 						LabelPercend.Text = percentageShown.ToString("00") + " %";
 						LabelPercend.FontSize = LabelPercendStats.FontSize;
 						LabelPercend.TextColor = LabelPercendStats.TextColor;
 					} else {
-						boxView.WidthRequest = double.Parse(widthPixelReal1.ToString());
+						boxView.WidthRequest = double.Parse(widthPixelReal.ToString());
 						if (percentageReal > 0) {
 							LabelPercend.Text = percentageReal.ToString("00") + " %";
 							LabelPercend.FontSize = LabelPercendStats.FontSize;
@@ -189,10 +189,10 @@ namespace JallaVio.DataTemplates.GameOverview {
                     }
                 }
 
-				boxView.Color = myBox;
+				boxView.Color = barColor;
 				
-				boxViewImageLeft.BackgroundColor = myBox;
-				boxViewImageRight.BackgroundColor = myBox;
+				boxViewImageLeft.BackgroundColor = barColor;
+				boxViewImageRight.BackgroundColor = barColor;
 				
 				// Status "3" ends the loop for good, sets both images to the final green and shows
 				// the real percentage, or nothing if none was given.
@@ -223,20 +223,20 @@ namespace JallaVio.DataTemplates.GameOverview {
 					double labelBallMax = maxWidth - 20;
 					double halfLabelBallMax = labelBallMax / 2;
 					
-					minWaitAniTemp = rnd.Next(minWaitBallAni, maxWaitBallAni);
-					maxWaitAniTemp = rnd.Next(minWaitAni, maxWaitAni);
+					aniDuration = rnd.Next(minWaitBallAni, maxWaitBallAni);
+					waitDuration = rnd.Next(minWaitAni, maxWaitAni);
 
 					LabelBall.Rotation = 0;
-					LabelBall.RotateTo(-360 * 6, (uint)(minWaitAniTemp * 2), Easing.Linear);
-					await LabelBall.TranslateTo(-halfLabelBallMax, -20, (uint)minWaitAniTemp, Easing.SinIn);
-					await LabelBall.TranslateTo(-labelBallMax, 0, (uint)minWaitAniTemp, Easing.SinOut);
-					await Task.Delay(maxWaitAniTemp);
+					LabelBall.RotateTo(-360 * 6, (uint)(aniDuration * 2), Easing.Linear);
+					await LabelBall.TranslateTo(-halfLabelBallMax, -20, (uint)aniDuration, Easing.SinIn);
+					await LabelBall.TranslateTo(-labelBallMax, 0, (uint)aniDuration, Easing.SinOut);
+					await Task.Delay(waitDuration);
 
 					LabelBall.Rotation = 0;
-					LabelBall.RotateTo(360 * 6, (uint)(minWaitAniTemp * 2), Easing.Linear);
-					await LabelBall.TranslateTo(-halfLabelBallMax, -20, (uint)minWaitAniTemp, Easing.SinIn);
-					await LabelBall.TranslateTo(0, 0, (uint)minWaitAniTemp, Easing.SinOut);
-					await Task.Delay(maxWaitAniTemp);
+					LabelBall.RotateTo(360 * 6, (uint)(aniDuration * 2), Easing.Linear);
+					await LabelBall.TranslateTo(-halfLabelBallMax, -20, (uint)aniDuration, Easing.SinIn);
+					await LabelBall.TranslateTo(0, 0, (uint)aniDuration, Easing.SinOut);
+					await Task.Delay(waitDuration);
 				} else {
 					LabelBall.IsVisible = false;
 					await Task.Delay(200);

@@ -48,7 +48,7 @@ namespace JallaVio.DataTemplates.GameOverview
                 rndPercents = rnd.Next(-7, 6);
                 // The cast throws if the container is not a ListView, and IndexOf needs
                 // ItemsSource to be an IList. Either failure ends in the catch below.
-                var listItems = ((ListView)container as ListView).ItemsSource as IList;
+                var listItems = ((ListView)container).ItemsSource as IList;
                 var cellBG = "#151515";
       
 
@@ -603,7 +603,6 @@ namespace JallaVio.DataTemplates.GameOverview
                 {
                     game.GameAnalyse = TranslationTables.Translate("GameAnalyse20");
                 }
-                var chartStats = game.ViewStats;
                 // Placeholder donuts: two equal grey slices of weight 2 draw an even, empty ring.
                 // They stay in place for any stat key missing from the data, because the loop
                 // below replaces only the charts it finds keys for.
@@ -622,7 +621,7 @@ namespace JallaVio.DataTemplates.GameOverview
                 };
 
 
-                var calendarChartP = new DonutChart
+                var donutChart1 = new DonutChart
                 {
                     Entries = entries1,
                     HoleRadius = 0.75f,
@@ -630,13 +629,10 @@ namespace JallaVio.DataTemplates.GameOverview
                     Margin = 0f,
                     BackgroundColor = SKColor.Parse(cellBG),
                 };
-                chartStats.Chart1 = calendarChartP;
+                game.ViewStats.Chart1 = donutChart1;
 
 
 
-                // chartStats, chartStats2 and chartStats3 all refer to the same ViewStats object;
-                // each one fills a different chart slot on it.
-                var chartStats2 = game.ViewStats;
                 var entries2 = new List<Microcharts.Entry>
                 {
                     new Microcharts.Entry(2)
@@ -651,7 +647,7 @@ namespace JallaVio.DataTemplates.GameOverview
                     }
                 };
 
-                var calendarChart2 = new DonutChart
+                var donutChart2 = new DonutChart
                 {
                     Entries = entries2,
                     HoleRadius = 0.75f,
@@ -660,11 +656,10 @@ namespace JallaVio.DataTemplates.GameOverview
                     BackgroundColor = SKColor.Parse(cellBG),
                 };
 
-                chartStats2.Chart2 = calendarChart2;
+                game.ViewStats.Chart2 = donutChart2;
 
 
 
-                var chartStats3 = game.ViewStats;
                 var entries3 = new List<Microcharts.Entry>
                 {
                     new Microcharts.Entry(2)
@@ -679,7 +674,7 @@ namespace JallaVio.DataTemplates.GameOverview
                     }
                 };
 
-                var calendarChart3 = new DonutChart
+                var donutChart3 = new DonutChart
                 {
                     Entries = entries3,
                     HoleRadius = 0.75f,
@@ -688,7 +683,7 @@ namespace JallaVio.DataTemplates.GameOverview
                     BackgroundColor = SKColor.Parse(cellBG),
                 };
 
-                chartStats3.Chart3 = calendarChart3;
+                game.ViewStats.Chart3 = donutChart3;
 
 
                 /*
@@ -697,7 +692,6 @@ namespace JallaVio.DataTemplates.GameOverview
                     /// </summary>
                 */
 
-                var chartStatsDelta = game.ViewDeltaStats;
                 var entriesDelta1 = new List<Microcharts.Entry>
                 {
                     new Microcharts.Entry(2)
@@ -713,7 +707,7 @@ namespace JallaVio.DataTemplates.GameOverview
                 };
 
 
-                var calendarChartDelta1 = new DonutChart
+                var donutChartDelta1 = new DonutChart
                 {
                     Entries = entriesDelta1,
                     HoleRadius = 0.75f,
@@ -721,10 +715,9 @@ namespace JallaVio.DataTemplates.GameOverview
                     Margin = 0f,
                     BackgroundColor = SKColor.Parse(cellBG),
                 };
-                chartStatsDelta.Chart1 = calendarChartDelta1;
+                game.ViewDeltaStats.Chart1 = donutChartDelta1;
 
 
-                var chartStatsDelta2 = game.ViewDeltaStats;
                 var entriesDelta2 = new List<Microcharts.Entry>
                 {
                     new Microcharts.Entry(2)
@@ -740,7 +733,7 @@ namespace JallaVio.DataTemplates.GameOverview
                 };
 
 
-                var calendarChartDelta2 = new DonutChart
+                var donutChartDelta2 = new DonutChart
                 {
                     Entries = entriesDelta2,
                     HoleRadius = 0.75f,
@@ -748,11 +741,10 @@ namespace JallaVio.DataTemplates.GameOverview
                     Margin = 0f,
                     BackgroundColor = SKColor.Parse(cellBG),
                 };
-                chartStatsDelta2.Chart2 = calendarChartDelta2;
+                game.ViewDeltaStats.Chart2 = donutChartDelta2;
 
 
 
-                var chartStatsDelta3 = game.ViewDeltaStats;
                 var entriesDelta3 = new List<Microcharts.Entry>
                 {
                     new Microcharts.Entry(2)
@@ -768,7 +760,7 @@ namespace JallaVio.DataTemplates.GameOverview
                 };
 
 
-                var calendarChartDelta3 = new DonutChart
+                var donutChartDelta3 = new DonutChart
                 {
                     Entries = entriesDelta3,
                     HoleRadius = 0.75f,
@@ -776,7 +768,7 @@ namespace JallaVio.DataTemplates.GameOverview
                     Margin = 0f,
                     BackgroundColor = SKColor.Parse(cellBG),
                 };
-                chartStatsDelta3.Chart3 = calendarChartDelta3;
+                game.ViewDeltaStats.Chart3 = donutChartDelta3;
 
 
                 // Each of the two middle bars gets half the width left after 72 units of spacing,
@@ -956,7 +948,7 @@ namespace JallaVio.DataTemplates.GameOverview
                     // previous view object.
                     if ((s == 0 && stats != null) || (s == 1 && game.HasStatsDelta && stats != null) || (s == 2 && stats != null))
                     {
-                        foreach (var item2 in stats)
+                        foreach (var statEntry in stats)
                         {
 
 
@@ -964,7 +956,7 @@ namespace JallaVio.DataTemplates.GameOverview
                             // Each stat value holds two numbers. Value[0] goes to the left label
                             // and Value[1] to the right, but the first donut slice is built from
                             // Value[1]. A tie colours both slices as higher.
-                            if (item2.Key == "dangerous_attacks")
+                            if (statEntry.Key == "dangerous_attacks")
                             {
                                 SKColor barColorHome;
                                 SKColor barColorAway;
@@ -974,7 +966,7 @@ namespace JallaVio.DataTemplates.GameOverview
                                 // With both values zero, the ring is drawn as two equal grey
                                 // slices, because a donut of two zero values has nothing to
                                 // divide.
-                                if (item2.Value[1] == 0 && item2.Value[0] == 0)
+                                if (statEntry.Value[1] == 0 && statEntry.Value[0] == 0)
                                 {
                                     barColorHome = SKColor.Parse(barChartBorder);
                                     barColorAway = SKColor.Parse(barChartBorder);
@@ -983,10 +975,10 @@ namespace JallaVio.DataTemplates.GameOverview
                                 }
                                 else
                                 {
-                                    barColorHome = SKColor.Parse(item2.Value[1] >= item2.Value[0] ? barChartColorHigh : barChartColorLow);
-                                    barColorAway = SKColor.Parse(item2.Value[0] >= item2.Value[1] ? barChartColorHigh : barChartColorLow);
-                                    barColorHomeValue = item2.Value[1];
-                                    barColorAwayValue = item2.Value[0];
+                                    barColorHome = SKColor.Parse(statEntry.Value[1] >= statEntry.Value[0] ? barChartColorHigh : barChartColorLow);
+                                    barColorAway = SKColor.Parse(statEntry.Value[0] >= statEntry.Value[1] ? barChartColorHigh : barChartColorLow);
+                                    barColorHomeValue = statEntry.Value[1];
+                                    barColorAwayValue = statEntry.Value[0];
                                 }
 
 
@@ -995,44 +987,44 @@ namespace JallaVio.DataTemplates.GameOverview
 
 
 
-                                var entries4 = new List<Microcharts.Entry>
+                                var entries = new List<Microcharts.Entry>
                                 {
                                     new Microcharts.Entry(barColorHomeValue)
                                     {
                                         Color = barColorHome,
-                                        ValueLabel = item2.Value[1].ToString()
+                                        ValueLabel = statEntry.Value[1].ToString()
                                     },
                                     new Microcharts.Entry(barColorAwayValue)
                                     {
                                         Color = barColorAway,
-                                        ValueLabel =  item2.Value[0].ToString()
+                                        ValueLabel =  statEntry.Value[0].ToString()
                                     }
                                 };
 
 
 
-                                var calendarChart4 = new DonutChart
+                                var donutChart = new DonutChart
                                 {
-                                    Entries = entries4,
+                                    Entries = entries,
                                     HoleRadius = 0.75f,
                                     LabelTextSize = 0f,
                                     Margin = 0f,
                                     BackgroundColor = SKColor.Parse(cellBG),
                                 };
 
-                                viewStats.Chart2 = calendarChart4;
-                                viewStats.Chart2LeftLabel = item2.Value[0].ToString();
-                                viewStats.Chart2RightLabel = item2.Value[1].ToString();
+                                viewStats.Chart2 = donutChart;
+                                viewStats.Chart2LeftLabel = statEntry.Value[0].ToString();
+                                viewStats.Chart2RightLabel = statEntry.Value[1].ToString();
                             }
 
-                            if (item2.Key == "possession_rt")
+                            if (statEntry.Key == "possession_rt")
                             {
                                 SKColor barColorHome;
                                 SKColor barColorAway;
                                 float barColorHomeValue;
                                 float barColorAwayValue;
 
-                                if (item2.Value[1] == 0 && item2.Value[0] == 0)
+                                if (statEntry.Value[1] == 0 && statEntry.Value[0] == 0)
                                 {
                                     barColorHome = SKColor.Parse(barChartBorder);
                                     barColorAway = SKColor.Parse(barChartBorder);
@@ -1041,53 +1033,53 @@ namespace JallaVio.DataTemplates.GameOverview
                                 }
                                 else
                                 {
-                                    barColorHome = SKColor.Parse(item2.Value[1] >= item2.Value[0] ? barChartColorHigh : barChartColorLow);
-                                    barColorAway = SKColor.Parse(item2.Value[0] >= item2.Value[1] ? barChartColorHigh : barChartColorLow);
-                                    barColorHomeValue = item2.Value[1];
-                                    barColorAwayValue = item2.Value[0];
+                                    barColorHome = SKColor.Parse(statEntry.Value[1] >= statEntry.Value[0] ? barChartColorHigh : barChartColorLow);
+                                    barColorAway = SKColor.Parse(statEntry.Value[0] >= statEntry.Value[1] ? barChartColorHigh : barChartColorLow);
+                                    barColorHomeValue = statEntry.Value[1];
+                                    barColorAwayValue = statEntry.Value[0];
                                 }
 
 
 
-                                var entries4 = new List<Microcharts.Entry>
+                                var entries = new List<Microcharts.Entry>
                                 {
                                     new Microcharts.Entry(barColorHomeValue)
                                     {
                                         Color = barColorHome,
-                                        ValueLabel = item2.Value[1].ToString()
+                                        ValueLabel = statEntry.Value[1].ToString()
                                     },
                                     new Microcharts.Entry(barColorAwayValue)
                                     {
                                         Color = barColorAway,
-                                        ValueLabel = item2.Value[0].ToString()
+                                        ValueLabel = statEntry.Value[0].ToString()
                                     }
                                 };
 
 
 
-                                var calendarChart4 = new DonutChart
+                                var donutChart = new DonutChart
                                 {
-                                    Entries = entries4,
+                                    Entries = entries,
                                     HoleRadius = 0.75f,
                                     LabelTextSize = 0f,
                                     Margin = 0f,
                                     BackgroundColor = SKColor.Parse(cellBG),
                                 };
 
-                                viewStats.Chart3 = calendarChart4;
+                                viewStats.Chart3 = donutChart;
 
-                                viewStats.Chart3LeftLabel = item2.Value[0].ToString();
-                                viewStats.Chart3RightLabel = item2.Value[1].ToString();
+                                viewStats.Chart3LeftLabel = statEntry.Value[0].ToString();
+                                viewStats.Chart3RightLabel = statEntry.Value[1].ToString();
                             }
 
-                            if (item2.Key == "attacks")
+                            if (statEntry.Key == "attacks")
                             {
                                 SKColor barColorHome;
                                 SKColor barColorAway;
                                 float barColorHomeValue;
                                 float barColorAwayValue;
 
-                                if (item2.Value[1] == 0 && item2.Value[0] == 0)
+                                if (statEntry.Value[1] == 0 && statEntry.Value[0] == 0)
                                 {
                                     barColorHome = SKColor.Parse(barChartBorder);
                                     barColorAway = SKColor.Parse(barChartBorder);
@@ -1096,46 +1088,46 @@ namespace JallaVio.DataTemplates.GameOverview
                                 }
                                 else
                                 {
-                                    barColorHome = SKColor.Parse(item2.Value[1] >= item2.Value[0] ? barChartColorHigh : barChartColorLow);
-                                    barColorAway = SKColor.Parse(item2.Value[0] >= item2.Value[1] ? barChartColorHigh : barChartColorLow);
-                                    barColorHomeValue = item2.Value[1];
-                                    barColorAwayValue = item2.Value[0];
+                                    barColorHome = SKColor.Parse(statEntry.Value[1] >= statEntry.Value[0] ? barChartColorHigh : barChartColorLow);
+                                    barColorAway = SKColor.Parse(statEntry.Value[0] >= statEntry.Value[1] ? barChartColorHigh : barChartColorLow);
+                                    barColorHomeValue = statEntry.Value[1];
+                                    barColorAwayValue = statEntry.Value[0];
                                 }
 
 
 
-                                var entries4 = new List<Microcharts.Entry>
+                                var entries = new List<Microcharts.Entry>
                                 {
                                     new Microcharts.Entry(barColorHomeValue)
                                     {
                                         Color = barColorHome,
-                                        ValueLabel = item2.Value[1].ToString()
+                                        ValueLabel = statEntry.Value[1].ToString()
                                     },
                                     new Microcharts.Entry(barColorAwayValue)
                                     {
                                         Color = barColorAway,
-                                        ValueLabel = item2.Value[0].ToString()
+                                        ValueLabel = statEntry.Value[0].ToString()
                                     }
                                 };
 
 
 
-                                var calendarChart4 = new DonutChart
+                                var donutChart = new DonutChart
                                 {
-                                    Entries = entries4,
+                                    Entries = entries,
                                     HoleRadius = 0.75f,
                                     LabelTextSize = 0f,
                                     Margin = 0f,
                                     BackgroundColor = SKColor.Parse(cellBG),
                                 };
 
-                                viewStats.Chart1 = calendarChart4;
+                                viewStats.Chart1 = donutChart;
 
-                                viewStats.Chart1LeftLabel = item2.Value[0].ToString();
-                                viewStats.Chart1RightLabel = item2.Value[1].ToString();
+                                viewStats.Chart1LeftLabel = statEntry.Value[0].ToString();
+                                viewStats.Chart1RightLabel = statEntry.Value[1].ToString();
                             }
 
-                            if (item2.Key == "on_target")
+                            if (statEntry.Key == "on_target")
                             {
 
 
@@ -1145,10 +1137,10 @@ namespace JallaVio.DataTemplates.GameOverview
                                 // by zero.
                                 double barChartTargetHome = 0;
                                 double barChartTargetAway = 0;
-                                viewStats.BarMiddleHomeValue = item2.Value[0].ToString();
-                                viewStats.BarMiddleAwayValue = item2.Value[1].ToString();
+                                viewStats.BarMiddleHomeValue = statEntry.Value[0].ToString();
+                                viewStats.BarMiddleAwayValue = statEntry.Value[1].ToString();
 
-                                int barValue = (int)item2.Value[0] + (int)item2.Value[1];
+                                int barValue = (int)statEntry.Value[0] + (int)statEntry.Value[1];
 
 
                                 if (barValue == 0)
@@ -1159,8 +1151,8 @@ namespace JallaVio.DataTemplates.GameOverview
                                 }
                                 else
                                 {
-                                    barChartTargetHome = (double)(100.0 / (double)barValue * (int)item2.Value[0]);
-                                    barChartTargetAway = (double)(100.0 / (double)barValue * (int)item2.Value[1]);
+                                    barChartTargetHome = 100.0 / barValue * (int)statEntry.Value[0];
+                                    barChartTargetAway = 100.0 / barValue * (int)statEntry.Value[1];
                                 }
 
                                 viewStats.BarMiddleShowHome = false;
@@ -1168,7 +1160,7 @@ namespace JallaVio.DataTemplates.GameOverview
                                 // Only the leading side's bar is shown, and a tie counts as a home
                                 // lead. A trailing side with zero gets the high-font colour for
                                 // its number.
-                                if ((int)item2.Value[0] >= (int)item2.Value[1])
+                                if ((int)statEntry.Value[0] >= (int)statEntry.Value[1])
                                 {
 
                                     viewStats.BarMiddleHomeHorizontalOptions = LayoutOptions.StartAndExpand;
@@ -1179,7 +1171,7 @@ namespace JallaVio.DataTemplates.GameOverview
                                     viewStats.BarMiddleAwayFontColor = barChartColorMeddleFont;
                                     viewStats.BarMiddleShowHome = true;
 
-                                    if ((int)item2.Value[1] == 0)
+                                    if ((int)statEntry.Value[1] == 0)
                                     {
                                         viewStats.BarMiddleAwayFontColor = barChartColorHighFont;
                                     }
@@ -1196,7 +1188,7 @@ namespace JallaVio.DataTemplates.GameOverview
                                     viewStats.BarMiddleAwayFontColor = barChartColorHighFont;
                                     viewStats.BarMiddleShowAway = true;
 
-                                    if ((int)item2.Value[0] == 0)
+                                    if ((int)statEntry.Value[0] == 0)
                                     {
                                         viewStats.BarMiddleHomeFontColor = barChartColorHighFont;
                                     }
@@ -1205,7 +1197,7 @@ namespace JallaVio.DataTemplates.GameOverview
 
                                 // With no shots at all, both numbers go back to the plain font
                                 // colour, undoing the tie branch above.
-                                if ((int)item2.Value[0] == 0 && (int)item2.Value[1] == 0)
+                                if ((int)statEntry.Value[0] == 0 && (int)statEntry.Value[1] == 0)
                                 {
                                     viewStats.BarMiddleHomeFontColor = barChartColorMeddleFont;
 
@@ -1213,14 +1205,14 @@ namespace JallaVio.DataTemplates.GameOverview
                                 }
                             }
 
-                            if (item2.Key == "off_target")
+                            if (statEntry.Key == "off_target")
                             {
                                 double barChartTargetHome = 0;
                                 double barChartTargetAway = 0;
-                                viewStats.BarRightHomeValue = item2.Value[0].ToString();
-                                viewStats.BarRightAwayValue = item2.Value[1].ToString();
+                                viewStats.BarRightHomeValue = statEntry.Value[0].ToString();
+                                viewStats.BarRightAwayValue = statEntry.Value[1].ToString();
 
-                                int barValue = (int)item2.Value[0] + (int)item2.Value[1];
+                                int barValue = (int)statEntry.Value[0] + (int)statEntry.Value[1];
 
 
                                 if (barValue == 0)
@@ -1231,12 +1223,12 @@ namespace JallaVio.DataTemplates.GameOverview
                                 }
                                 else
                                 {
-                                    barChartTargetHome = (double)(100.0 / (double)barValue * (int)item2.Value[0]);
-                                    barChartTargetAway = (double)(100.0 / (double)barValue * (int)item2.Value[1]);
+                                    barChartTargetHome = 100.0 / barValue * (int)statEntry.Value[0];
+                                    barChartTargetAway = 100.0 / barValue * (int)statEntry.Value[1];
                                 }
                                 viewStats.BarRightShowHome = false;
                                 viewStats.BarRightShowAway = false;
-                                if ((int)item2.Value[0] >= (int)item2.Value[1])
+                                if ((int)statEntry.Value[0] >= (int)statEntry.Value[1])
                                 {
                                     viewStats.BarRightHomeHorizontalOptions = LayoutOptions.StartAndExpand;
                                     // Scaled by the middle-bar width as well; the off-target bar
@@ -1248,7 +1240,7 @@ namespace JallaVio.DataTemplates.GameOverview
                                     viewStats.BarRightAwayFontColor = barChartColorMeddleFont;
                                     viewStats.BarRightShowHome = true;
 
-                                    if ((int)item2.Value[1] == 0)
+                                    if ((int)statEntry.Value[1] == 0)
                                     {
                                         viewStats.BarRightAwayFontColor = barChartColorHighFont;
                                     }
@@ -1263,14 +1255,14 @@ namespace JallaVio.DataTemplates.GameOverview
                                     viewStats.BarRightAwayFontColor = barChartColorHighFont;
                                     viewStats.BarRightShowAway = true;
 
-                                    if ((int)item2.Value[0] == 0)
+                                    if ((int)statEntry.Value[0] == 0)
                                     {
                                         viewStats.BarRightHomeFontColor = barChartColorHighFont;
                                     }
 
                                 }
 
-                                if ((int)item2.Value[0] == 0 && (int)item2.Value[1] == 0)
+                                if ((int)statEntry.Value[0] == 0 && (int)statEntry.Value[1] == 0)
                                 {
                                     viewStats.BarRightHomeFontColor = barChartColorMeddleFont;
 
@@ -1278,33 +1270,33 @@ namespace JallaVio.DataTemplates.GameOverview
                                 }
                             }
 
-                            if (item2.Key == "corners")
+                            if (statEntry.Key == "corners")
                             {
-                                viewStats.StatsCornerValue = item2.Value[0].ToString();
-                                viewStats.StatsAwayCornerValue = item2.Value[1].ToString();
+                                viewStats.StatsCornerValue = statEntry.Value[0].ToString();
+                                viewStats.StatsAwayCornerValue = statEntry.Value[1].ToString();
                             }
 
 
-                            if (item2.Key == "redcards")
+                            if (statEntry.Key == "redcards")
                             {
-                                viewStats.StatsRedCardValue = item2.Value[0].ToString();
-                                viewStats.StatsAwayRedCardValue = item2.Value[1].ToString();
+                                viewStats.StatsRedCardValue = statEntry.Value[0].ToString();
+                                viewStats.StatsAwayRedCardValue = statEntry.Value[1].ToString();
                             }
 
-                            if (item2.Key == "yellowredcards")
+                            if (statEntry.Key == "yellowredcards")
                             {
                                 // Adds yellow-red cards onto the red count. StatsRedCardValue must
                                 // already hold a number, either from this stats set's "redcards"
                                 // key or from an earlier call; int.Parse throws otherwise and the
                                 // method ends in the catch.
-                                viewStats.StatsRedCardValue = (int.Parse(viewStats.StatsRedCardValue) + (int)item2.Value[0]).ToString();
-                                viewStats.StatsAwayRedCardValue = (int.Parse(viewStats.StatsAwayRedCardValue) + (int)item2.Value[1]).ToString();
+                                viewStats.StatsRedCardValue = (int.Parse(viewStats.StatsRedCardValue) + (int)statEntry.Value[0]).ToString();
+                                viewStats.StatsAwayRedCardValue = (int.Parse(viewStats.StatsAwayRedCardValue) + (int)statEntry.Value[1]).ToString();
                             }
 
-                            if (item2.Key == "yellowcards")
+                            if (statEntry.Key == "yellowcards")
                             {
-                                viewStats.StatsYellowCardValue = item2.Value[0].ToString();
-                                viewStats.StatsAwayYellowCardValue = item2.Value[1].ToString();
+                                viewStats.StatsYellowCardValue = statEntry.Value[0].ToString();
+                                viewStats.StatsAwayYellowCardValue = statEntry.Value[1].ToString();
                             }
 
                         }

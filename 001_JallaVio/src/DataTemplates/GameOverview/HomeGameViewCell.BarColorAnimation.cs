@@ -18,8 +18,8 @@ namespace JallaVio.DataTemplates.GameOverview
       // and the background palette is used.
       this.maxWidth = 0;
       double currentWidth = 0;
-      List<String> colorsPixel100 = colors100;//Back
-      List<String> colorsPixel1 = colors;//Balken
+      List<String> backgroundColors = colors100;//Back
+      List<String> barColors = colors;//Balken
       while (true)
       {
         await System.Threading.Tasks.Task.Delay(100);
@@ -36,8 +36,8 @@ namespace JallaVio.DataTemplates.GameOverview
         {
           // Pixels left of the live width take the bar palette; the rest take the background
           // palette.
-          if (currentWidth < this.maxWidth) nextColor = (Xamarin.Forms.Color)converter.ConvertFromInvariantString(colorsPixel1[this.colorIndex]);
-          else nextColor = (Xamarin.Forms.Color)converter.ConvertFromInvariantString(colorsPixel100[this.colorIndex]);
+          if (currentWidth < this.maxWidth) nextColor = (Xamarin.Forms.Color)converter.ConvertFromInvariantString(barColors[this.colorIndex]);
+          else nextColor = (Xamarin.Forms.Color)converter.ConvertFromInvariantString(backgroundColors[this.colorIndex]);
         }
         this.boxView.Color = nextColor;
         // At half-time, with no status, or with status "3" the colour is still set but widths and
@@ -49,8 +49,8 @@ namespace JallaVio.DataTemplates.GameOverview
         // The theme swap only affects the default palettes, not the orange and red ones.
         if (AppService.SelectedThemeString == "Light")
         {
-          colorsPixel100 = colors100Light;
-          colorsPixel1 = colorsLight;
+          backgroundColors = colors100Light;
+          barColors = colorsLight;
         }
         // The index wraps at colors.Count, so every palette needs at least that many entries.
         if (this.colorIndex >= this.colors.Count)

@@ -275,9 +275,9 @@ namespace JallaVio.DataTemplates.GameOverview
         /// </summary>
         public void MinChangeStatsClick(object sender, System.EventArgs e)
         {
-            Frame image = sender as Frame;
-            TapGestureRecognizer recognizer = (TapGestureRecognizer)image.GestureRecognizers[0];
-            var gameItem = image.BindingContext as GameItem;
+            Frame frame = sender as Frame;
+            TapGestureRecognizer recognizer = (TapGestureRecognizer)frame.GestureRecognizers[0];
+            var gameItem = frame.BindingContext as GameItem;
             if (gameItem != null)
             {
                 gameItem.IsChangeMin = true;
@@ -290,12 +290,12 @@ namespace JallaVio.DataTemplates.GameOverview
 
         public void DetailPageClick(object sender, System.EventArgs e)
         {
-            Grid image = sender as Grid;
+            Grid grid = sender as Grid;
             // On the detail page the cell does not open the detail page again.
             if (DetailPageActive.Text != "Detail")
             {
 
-                var gameItem = image.BindingContext as GameItem;
+                var gameItem = grid.BindingContext as GameItem;
                 if (gameItem != null)
                 {
                     gameItem.Base?.GameSelected.Execute(gameItem);
@@ -362,9 +362,9 @@ namespace JallaVio.DataTemplates.GameOverview
         /// </summary>
         public void IsRmoveFavoritViewModel(object sender, System.EventArgs e)
         {
-            Button image = sender as Button;
-            System.Console.WriteLine($"image {image}");
-            var gameItem = image.BindingContext as GameItem;
+            Button button = sender as Button;
+            System.Console.WriteLine($"image {button}");
+            var gameItem = button.BindingContext as GameItem;
             if (gameItem != null)
             {
                 gameItem.Base?.ContextMenuClickCommand.Execute(gameItem);

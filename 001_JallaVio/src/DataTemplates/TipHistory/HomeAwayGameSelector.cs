@@ -79,8 +79,8 @@ namespace JallaVio.DataTemplates.TipHistory
 					// Time is read as seconds since the Unix epoch in UTC and then shown in
 					// device-local time. For example, 3600 is 01:00 UTC on 01.01.1970. Minute
 					// receives the date string and StartTime receives the clock time.
-					DateTime time = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-					DateTime localTime = time.AddSeconds(Convert.ToDouble(game.Time)).ToLocalTime();
+					DateTime epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+					DateTime localTime = epoch.AddSeconds(Convert.ToDouble(game.Time)).ToLocalTime();
                     game.Minute = localTime.ToString("dd.MM.yyyy");
                     game.StartTime = localTime.ToString("HH:mm");
 				}

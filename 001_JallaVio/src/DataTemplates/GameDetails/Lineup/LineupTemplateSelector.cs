@@ -22,7 +22,7 @@ namespace JallaVio.DataTemplates.GameDetails.Lineup
         protected override DataTemplate OnSelectTemplate(object item, BindableObject container)
         {
 
-            if (item is StatItems_Lineup lineupItem)
+            if (item is StatItems_Lineup)
             {
                 return this.homeAwayPlayerTemplate;
             }

@@ -26,12 +26,12 @@ namespace JallaVio.DataTemplates.GameDetails.TimeLine
         }
         protected override DataTemplate OnSelectTemplate(object item, BindableObject container)
         {
-            var eventView = item as StatItem_TimeLine;
+            var timeLineItem = item as StatItem_TimeLine;
             // Items that are not timeline entries get no template.
-            if (eventView == null)
+            if (timeLineItem == null)
                 return null;
 
-            switch (eventView.EventType)
+            switch (timeLineItem.EventType)
             {
                 case App.StatTimeLineType.StartGame:
                     {
