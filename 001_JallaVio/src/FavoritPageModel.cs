@@ -278,7 +278,7 @@ namespace JallaVio
             try
             {
                 // Neue Favoritenliste
-                var local = new List<FavoritGameListModel>();
+                var favoritGroups = new List<FavoritGameListModel>();
 
                 // Neues FavoritenModell
                 var FavModel = new FavoritGameListModel();
@@ -366,7 +366,7 @@ namespace JallaVio
                     // combination is deleted.
                     if (CountFinishedMatches < CountMatches) {
                        // Neues Favoriten Model zur Favoritenliste hinzufügen
-                       local.Add(FavModel);
+                       favoritGroups.Add(FavModel);
                        index++;
                     }
                     else
@@ -435,11 +435,11 @@ namespace JallaVio
                 });
                 // The singles group is always added, even when it is empty, and always comes after
                 // the combinations.
-                local.Add(FavModel);
+                favoritGroups.Add(FavModel);
 
 
                 // Zuweisen der Favoritenliste
-                FavoritGameListList = local;
+                FavoritGameListList = favoritGroups;
 
                 RaisePropertyChanged("SetItems");
 			

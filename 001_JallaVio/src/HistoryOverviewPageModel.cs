@@ -108,7 +108,7 @@ namespace JallaVio
             {
                 // Reporting runs in the background so the refresh indicator is reset without
                 // waiting for analytics.
-                var task = Task.Run(() => AnalyticsService.Report(ex));
+                Task.Run(() => AnalyticsService.Report(ex));
                 Console.WriteLine(ex.ToString());
             }
 
@@ -125,7 +125,7 @@ namespace JallaVio
             }
             catch (Exception ex)
             {
-                var task = Task.Run(() => AnalyticsService.Report(ex));
+                Task.Run(() => AnalyticsService.Report(ex));
                 Console.WriteLine("Error navigation to settings page: " + ex.Message);
             }
         });
@@ -378,7 +378,7 @@ namespace JallaVio
             }
             catch (Exception ex)
             {
-                var task = Task.Run(() => AnalyticsService.Report(ex));
+                Task.Run(() => AnalyticsService.Report(ex));
                 Console.WriteLine(ex.ToString());
             }
 

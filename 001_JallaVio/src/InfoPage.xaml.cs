@@ -13,11 +13,11 @@ namespace JallaVio
         /// This is the current carousel position, from 0 to 9. It starts at 0 until the first
         /// PositionChanged event arrives, so a click before that scrolls to position 1.
         /// </summary>
-        int nextView { get; set; }
-        public int NextView
+        int currentPosition { get; set; }
+        public int CurrentPosition
         {
-            get { return nextView; }
-            set { nextView = value; }
+            get { return currentPosition; }
+            set { currentPosition = value; }
         }
 
         /// <summary>
@@ -610,17 +610,15 @@ namespace JallaVio
 
         void OnButtonClicked(object sender, EventArgs e)
         {
-            // The carousel has ten items, positions 0 to 9. NextView holds the position last
-            // reported by OnPositionChanged, so this scrolls one page ahead. For example, on page
+            // The carousel has ten items, positions 0 to 9. CurrentPosition holds the position
+            // last reported by OnPositionChanged, so this scrolls one page ahead. For example, on page
             // 4 (position 3) the carousel scrolls to position 4. The done button replaces this
             // button at position 9, so under normal use the target never goes past 9.
-            carouselView.ScrollTo(NextView + 1);
+            carouselView.ScrollTo(CurrentPosition + 1);
         }
 
         void OnCurrentItemChanged(object sender, CurrentItemChangedEventArgs e)
         {
-            var previousItem = e.PreviousItem as _Model;
-            var currentItem = e.CurrentItem as _Model;
         }
 
         /// <summary>
@@ -643,12 +641,12 @@ namespace JallaVio
             // Every page turn records the position here, whether it came from a swipe or a button.
             // OnButtonClicked counts forward from this value, so it must be updated before the
             // next click.
-            NextView = e.CurrentPosition;
+            CurrentPosition = e.CurrentPosition;
 
             // Position 9 is the last of the ten models added in the constructor. If pages are
             // added or removed, this index has to change with the model count, or the done button
             // will show on the wrong page.
-            if (NextView == 9)
+            if (CurrentPosition == 9)
             {
                 // On the last page only the done button is visible, so there is no next button
                 // that would scroll past the final item.
@@ -682,7 +680,7 @@ namespace JallaVio
             // The position maps to the dot one higher: position 0 lights activeView1, position 9
             // lights activeView10. A position outside 0 to 9 matches no case and leaves every dot
             // inactive.
-            switch (NextView)
+            switch (CurrentPosition)
             {
                 case 0:
                     activeView1.BackgroundColor = Color.FromHex(Active);

@@ -382,7 +382,7 @@ namespace JallaVio
             CacheManager.ClearCache(cacheKeyName);
         }
 
-        private void SelectToDo()
+        private void RegisterPushNotificationHandler()
         {
             App.LastMatchId = "";
             if (!App.SubscribedInternallyToPushNotification)
@@ -524,9 +524,9 @@ namespace JallaVio
                     }
                 }
                 this.SendEventScreeView("LiveOverView");
-                // Registers the push-notification handler; SelectToDo itself guards against
-                // subscribing more than once per app run.
-                SelectToDo();
+                // Registers the push-notification handler; RegisterPushNotificationHandler itself
+                // guards against subscribing more than once per app run.
+                RegisterPushNotificationHandler();
 
                 // Games are loaded only for purchasers; LoadData also starts the auto-reload
                 // timer.
@@ -730,14 +730,14 @@ namespace JallaVio
                 // task.
                 Task.Run(async () =>
                 {
-                    var game = await qc.GetInfobox();
-                    if (game.Show == true)
+                    var infobox = await qc.GetInfobox();
+                    if (infobox.Show == true)
                     {
                         System.Text.StringBuilder msg = new System.Text.StringBuilder();
-                        msg.Append(game.Text);
+                        msg.Append(infobox.Text);
                         msg.Append(Environment.NewLine);
 
-                        UserDialogs.Instance.Alert(msg.ToString(), game.Headline, "OK");
+                        UserDialogs.Instance.Alert(msg.ToString(), infobox.Headline, "OK");
                     }
                 });
             }
@@ -857,7 +857,7 @@ namespace JallaVio
                 // is only logged.
                 App.TabbedNavigation.SelectedItem = App.TabbedNavigation.Children[tabpage];
 
-                Application.Current.MainPage = App.TabbedNavigation as FreshMVVMPageColor.SpecialTabbedNavigationContainer;
+                Application.Current.MainPage = App.TabbedNavigation;
                 App.TabbedNavigation.BarTextColor = ((Color)Application.Current.Resources["NavigationBarActiveTextColor"]);
                 App.TabbedNavigation.BarBackgroundColor = ((Color)Application.Current.Resources["NavigationBarColor"]);
                 App.TabbedNavigation.SelectedTabColor = ((Color)Application.Current.Resources["NavigationBarActiveTextColor"]);

@@ -169,7 +169,7 @@ namespace JallaVio
             }
             catch (Exception ex)
             {
-                var t1 = Task.Run(() => AnalyticsService.Report(ex));
+                Task.Run(() => AnalyticsService.Report(ex));
                 Console.WriteLine("Error navigation to settings page: " + ex.Message);
             }
         }

@@ -147,7 +147,7 @@ namespace JallaVio
                     }
                     catch (Exception ex)
                     {
-                        var t1 = Task.Run(() => AnalyticsService.Report(ex));
+                        Task.Run(() => AnalyticsService.Report(ex));
                         Console.WriteLine("Error navigation to settings page: " + ex.Message);
                     }
                 });
@@ -165,7 +165,7 @@ namespace JallaVio
                     }
                     catch (Exception ex)
                     {
-                        var t1 = Task.Run(() => AnalyticsService.Report(ex));
+                        Task.Run(() => AnalyticsService.Report(ex));
                         Console.WriteLine("Error navigation to liveoverview page: " + ex.Message);
                     }
                 });
@@ -190,7 +190,7 @@ namespace JallaVio
                             }
                             catch (Exception ex)
                             {
-                                var t1 = Task.Run(() => AnalyticsService.Report(ex));
+                                Task.Run(() => AnalyticsService.Report(ex));
                                 Console.WriteLine(ex.ToString());
                             }
                         });
@@ -236,7 +236,7 @@ namespace JallaVio
                         }
                         catch (Exception ex)
                         {
-                            var t1 = Task.Run(() => AnalyticsService.Report(ex));
+                            Task.Run(() => AnalyticsService.Report(ex));
                             Console.WriteLine("Error selecting game: " + ex.Message);
                         }
                     });
@@ -488,8 +488,7 @@ namespace JallaVio
                         if (found)
                         {
                             // A game counts as a favourite when a stored key equals its id.
-                            var tempString = gameIdList.FirstOrDefault(stringToCheck => stringToCheck == item.Id);
-                            if(tempString != null){
+                            if(gameIdList.FirstOrDefault(stringToCheck => stringToCheck == item.Id) != null){
                                 item.IsFavoritActive = true;
                                 item.FavoriteImageSource = imageSourceActive;
                             }else{
@@ -602,7 +601,7 @@ namespace JallaVio
             }
             catch (Exception ex)
             {
-                var t1 = Task.Run(() => AnalyticsService.Report(ex));
+                Task.Run(() => AnalyticsService.Report(ex));
                 Console.WriteLine(ex.ToString());
                 liveGameItems = new List<GameItem>();
             }

@@ -97,7 +97,7 @@ namespace JallaVio
                 }
 
                 // Setup Tabs 
-                tabbeds.AddTab<SetupPageModel>(L10n.Localize("LiveGameTabPageTitle", "Livespiele"), "LiveTabIcon.png", (object)null);
+                tabbeds.AddTab<SetupPageModel>(L10n.Localize("LiveGameTabPageTitle", "Livespiele"), "LiveTabIcon.png", null);
 
                 // This is assigned before the tab is selected and the bar colours are applied.
                 Application.Current.MainPage = tabbeds;
