@@ -127,8 +127,7 @@ namespace JallaVio
 
             NavigationPage.SetHasNavigationBar(this, false);
 
-            NavigationPage navPage = new NavigationPage(new SplashPage());
-            MainPage = navPage;
+            MainPage = new NavigationPage(new SplashPage());
 
 			// get screen dimensions
 			ScreenWidth = DeviceDisplay.MainDisplayInfo.Width / DeviceDisplay.MainDisplayInfo.Density;
@@ -267,7 +266,6 @@ namespace JallaVio
 
                     foreach (string key in p.Data.Keys)
                     {
-                        var keyval = p.Data[key];
                         string keyvalString = p.Data[key].ToString();
                         // Only the first value for a key is stored. The dictionary was cleared
                         // just above, so it holds only this notification's data.
@@ -385,8 +383,6 @@ namespace JallaVio
 
                 foreach (string key in p.Data.Keys)
                 {
-                    var keyval = p.Data[key];
-
                     string keyvalString = p.Data[key].ToString();
                     msg.Append(key + ": " + keyvalString);
                     msg.Append(Environment.NewLine);

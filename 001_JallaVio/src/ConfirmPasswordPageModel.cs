@@ -139,14 +139,14 @@ namespace JallaVio
             SendEventScreeView("ConfirmPasswordPage");
         }
 
-        public async void SetRegisterButtinActiveStatus(string email)
+        public async void SetRegisterButtinActiveStatus(string code)
         {
             // The code check below always sets IsEnabled, overwriting whatever this check
             // decided.
-            if (string.IsNullOrEmpty(email) || string.IsNullOrWhiteSpace(email) || email.Length <= 3)
+            if (string.IsNullOrEmpty(code) || string.IsNullOrWhiteSpace(code) || code.Length <= 3)
                 registerButtonActiveStatus.IsEnabled = false;
 
-            if (email?.Trim().Length == 6)
+            if (code?.Trim().Length == 6)
                 registerButtonActiveStatus.IsEnabled = true;
             else
                 registerButtonActiveStatus.IsEnabled = false;

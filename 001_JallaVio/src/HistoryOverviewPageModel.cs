@@ -242,7 +242,7 @@ namespace JallaVio
             if (items?.Count > 0)
             {
                 // Start of Unix time in UTC, the base for the item Time values.
-                DateTime kStart = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+                DateTime epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 
                 Calendar myCal = CultureInfo.InvariantCulture.Calendar;
                 bool today = true;
@@ -257,13 +257,13 @@ namespace JallaVio
                     // Time is Unix seconds, converted to local time so it compares against the
                     // local midnight in TimeStamp; for example 86400 is one day after the 1970
                     // epoch.
-                    var gameDate = kStart.AddSeconds(Convert.ToDouble(item.Time)).ToLocalTime();
+                    var gameDate = epoch.AddSeconds(Convert.ToDouble(item.Time)).ToLocalTime();
                     var YesterdayDate = myCal.AddDays(TimeStamp, -1);
 
-                    // result1 is 1 only when the game is strictly after today's midnight; a game
-                    // exactly at midnight gets neither the today nor the yesterday heading.
-                    int result1 = DateTime.Compare(gameDate, TimeStamp);
-                    int result2 = DateTime.Compare(gameDate, YesterdayDate);
+                    // compareToToday is 1 only when the game is strictly after today's midnight; a
+                    // game exactly at midnight gets neither the today nor the yesterday heading.
+                    int compareToToday = DateTime.Compare(gameDate, TimeStamp);
+                    int compareToYesterday = DateTime.Compare(gameDate, YesterdayDate);
 
                     var headgame = new GameItem();
                     // Items get a reference back to this page model, which headings and cached
@@ -271,7 +271,7 @@ namespace JallaVio
                     item.Base = this;
 
                     // This Heading is shown at first time or when the day is changed
-                    if (today && result1 == 1)
+                    if (today && compareToToday == 1)
                     {
                         today = false;
                         headgame.ListViewHeadline = TranslationTables.Translate("HistoryHeadToday");
@@ -279,7 +279,7 @@ namespace JallaVio
                         liveGameItemsWithHeader.Add(headgame);
                     }
 
-                    if (yesterday && result1 == -1 && result2 == 1)
+                    if (yesterday && compareToToday == -1 && compareToYesterday == 1)
                     {
                         yesterday = false;
                         headgame.ListViewHeadline = TranslationTables.Translate("HistoryHeadYesterday");
@@ -287,7 +287,7 @@ namespace JallaVio
                         liveGameItemsWithHeader.Add(headgame);
                     }
 
-                    if (beforeyesterday && result1 == -1 && result2 == -1)
+                    if (beforeyesterday && compareToToday == -1 && compareToYesterday == -1)
                     {
                         beforeyesterday = false;
                         headgame.ListViewHeadline = TranslationTables.Translate("HistoryHeadBeforeyesterday");

@@ -511,21 +511,21 @@ namespace JallaVio
 					else
 					{
 						// Get data from chache
-						var cache1 = CacheManager.ReadFromCache("UpcomingGames");
-						var cache2 = CacheManager.ReadFromCache("UpcomingGamesTomorrow");
+						var cachedToday = CacheManager.ReadFromCache("UpcomingGames");
+						var cachedTomorrow = CacheManager.ReadFromCache("UpcomingGamesTomorrow");
 						// An empty string from the cache means there is no entry, so an empty list
 						// is used instead of deserializing.
-						if (cache1 != string.Empty)
+						if (cachedToday != string.Empty)
 						{
-							UpcomingModelsToday = JsonConvert.DeserializeObject<List<UpcomingModel>>(cache1);
+							UpcomingModelsToday = JsonConvert.DeserializeObject<List<UpcomingModel>>(cachedToday);
 						}
 						else
 						{
 							UpcomingModelsToday = new List<UpcomingModel>();
 						}
-						if (cache2 != string.Empty)
+						if (cachedTomorrow != string.Empty)
 						{
-							UpcomingModelsTomorow = JsonConvert.DeserializeObject<List<UpcomingModel>>(cache2);
+							UpcomingModelsTomorow = JsonConvert.DeserializeObject<List<UpcomingModel>>(cachedTomorrow);
 						}
 						else
 						{
@@ -539,19 +539,19 @@ namespace JallaVio
 				else
 				{
 					// Get data from chache 
-					var cache1 = CacheManager.ReadFromCache("UpcomingGames");
-					var cache2 = CacheManager.ReadFromCache("UpcomingGamesTomorrow");
-					if (cache1 != string.Empty)
+					var cachedToday = CacheManager.ReadFromCache("UpcomingGames");
+					var cachedTomorrow = CacheManager.ReadFromCache("UpcomingGamesTomorrow");
+					if (cachedToday != string.Empty)
 					{
-						UpcomingModelsToday = JsonConvert.DeserializeObject<List<UpcomingModel>>(cache1);
+						UpcomingModelsToday = JsonConvert.DeserializeObject<List<UpcomingModel>>(cachedToday);
 					}
 					else
 					{
 						UpcomingModelsToday = new List<UpcomingModel>();
 					}
-					if (cache2 != string.Empty)
+					if (cachedTomorrow != string.Empty)
 					{
-						UpcomingModelsTomorow = JsonConvert.DeserializeObject<List<UpcomingModel>>(cache2);
+						UpcomingModelsTomorow = JsonConvert.DeserializeObject<List<UpcomingModel>>(cachedTomorrow);
 					}
 					else
 					{

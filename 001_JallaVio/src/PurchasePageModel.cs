@@ -165,7 +165,7 @@ namespace JallaVio
 				// If the product info cannot be loaded, a dash takes the price's place in the text
 				// and the button shows no price.
 				PurchaseItemModel purchaseInfo = null;
-				string sourceDescription = TranslationTables.Translate("ProductDescriptionText").ToString();
+				string sourceDescription = TranslationTables.Translate("ProductDescriptionText");
 				string productId = "Apple_1x2LiveTip_month_period";
 				if (Device.RuntimePlatform == "Android")
 				{
@@ -180,13 +180,13 @@ namespace JallaVio
 					ProductText = sourceDescription.Replace("[[PREMIUMPRICE]]", purchaseInfo.LocalizedPrice);
 					ProductPageHeadline = purchaseInfo.Name;
 					ProductPrice = purchaseInfo.LocalizedPrice;
-					ProductButtonText = TranslationTables.Translate("PurchaseMonthButtonText").ToString() + " - " + purchaseInfo.LocalizedPrice;
+					ProductButtonText = TranslationTables.Translate("PurchaseMonthButtonText") + " - " + purchaseInfo.LocalizedPrice;
 				}
 				else
 				{
 					ProductTitle = TranslationTables.Translate("ProductHeadlineText");
 					ProductText = sourceDescription.Replace("[[PREMIUMPRICE]]", " - ");
-					ProductButtonText = TranslationTables.Translate("PurchaseMonthButtonText").ToString();
+					ProductButtonText = TranslationTables.Translate("PurchaseMonthButtonText");
 				}
                 
 

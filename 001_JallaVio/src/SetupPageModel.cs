@@ -145,10 +145,10 @@ namespace JallaVio
             {
                 await CoreMethods.PushPageModel<SettingsPageModel>(null, false, true);
             }
-            catch (Exception r)
+            catch (Exception ex)
             {
-                Task.Run(() => Services.AnalyticsService.Report(r));
-                Console.WriteLine("Error navigation to settings page: " + r.Message);
+                Task.Run(() => Services.AnalyticsService.Report(ex));
+                Console.WriteLine("Error navigation to settings page: " + ex.Message);
             }
 
         }
@@ -380,9 +380,9 @@ namespace JallaVio
                     }
                 };
             }
-            catch (Exception r)
+            catch (Exception ex)
             {
-                Console.WriteLine("Error creating Tab pages: " + r.Message);
+                Console.WriteLine("Error creating Tab pages: " + ex.Message);
 
             }
         }

@@ -377,10 +377,10 @@ namespace JallaVio
                 {
                     await CoreMethods.PushPageModel<SettingsPageModel>(null, false, true);
                 }
-                catch (Exception r)
+                catch (Exception ex)
                 {
-                    Task.Run(() => AnalyticsService.Report(r));
-                    Console.WriteLine("Error navigation to settings page: " + r.Message);
+                    Task.Run(() => AnalyticsService.Report(ex));
+                    Console.WriteLine("Error navigation to settings page: " + ex.Message);
                 }
             });
         public Command SwitchStoreCommand => new Command(async () =>
@@ -396,10 +396,10 @@ namespace JallaVio
                         await Launcher.OpenAsync(AppService.StoreUrl);
                     }
                 }
-                catch (Exception r)
+                catch (Exception ex)
                 {
-                    Task.Run(() => AnalyticsService.Report(r));
-                    Console.WriteLine("Error navigation to settings page: " + r.Message);
+                    Task.Run(() => AnalyticsService.Report(ex));
+                    Console.WriteLine("Error navigation to settings page: " + ex.Message);
                 }
             });
 
@@ -422,7 +422,7 @@ namespace JallaVio
 
                 // The description holds a [[SUBPRICE]] marker that is replaced with the store
                 // price, or with " - " when no product is returned.
-                var sourceDescription = TranslationTables.Translate("SubPageDescription").ToString();
+                var sourceDescription = TranslationTables.Translate("SubPageDescription");
 
                 if (Device.RuntimePlatform == Device.iOS)
                 {

@@ -16,7 +16,7 @@ namespace JallaVio.Interfaces
         void AddSingleGame(string gameId, GameItem item);
         void DelSingleGame(string gameId);
 
-        void AddCombiGames(List<FavoritItem> listGameId);
+        void AddCombiGames(List<FavoritItem> listFavItems);
         void DelCombiGames(int index);
 
         string ToJson();

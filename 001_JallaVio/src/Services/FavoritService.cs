@@ -55,9 +55,9 @@ namespace JallaVio.Services
             // Ss "1-0" gives "07' - 1-0".
             if (!favoritModel.SingleGames.Exists(obj => obj.key == gameId))
             {
-                string score = item.Timer.Tm.ToString("00") + "'";
+                string minute = item.Timer.Tm.ToString("00") + "'";
 
-                favoritModel.SingleGames.Add(new FavoritItem { key = gameId, createDate = DateTime.UtcNow, scoreSaved = score + " - " + item.Ss });
+                favoritModel.SingleGames.Add(new FavoritItem { key = gameId, createDate = DateTime.UtcNow, scoreSaved = minute + " - " + item.Ss });
                 WriteToDB();
             }
         }

@@ -30,7 +30,7 @@ namespace JallaVio.Services
         /// </summary>
         public string checkMin(string matchId)
         {
-            string key = "10";
+            string min = "10";
 
             if (minStatsModel.MinStatsGames.Exists(obj => obj.key == matchId))
             {
@@ -40,11 +40,11 @@ namespace JallaVio.Services
                 {
                     if (item.key == matchId)
                     {
-                        key = item.min;
+                        min = item.min;
                     }
                 });
             }
-            return key;
+            return min;
         }
 
         public void Add(string matchId, string min)

@@ -12,8 +12,7 @@ namespace JallaVio.Themes
         /// </summary>
         public static void ChangeTheme(Themes theme)
         {
-            Application Current = Application.Current;
-            ICollection<ResourceDictionary> mergedDictionaries = Current.Resources.MergedDictionaries;
+            ICollection<ResourceDictionary> mergedDictionaries = Application.Current.Resources.MergedDictionaries;
             if (mergedDictionaries != null)
             {
                 mergedDictionaries.Clear();

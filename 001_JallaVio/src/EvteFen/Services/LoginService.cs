@@ -203,14 +203,14 @@ namespace EvteFen.Services
 		{
 			bool isSucess = false;
 
-			string xLoginText = propertiesService.GetProperty("username");
+			string savedUserName = propertiesService.GetProperty("username");
 
 			LoginResult result = await UserDialogs.Instance.LoginAsync(new LoginConfig()
 			{
 				Title = TranslationTables.Translate("LoginDialogTitle"),
 				OkText = TranslationTables.Translate("LoginDialogOKButtonText"),
 				CancelText = TranslationTables.Translate("LoginDialogCancelButtonText"), 
-				LoginValue = xLoginText,
+				LoginValue = savedUserName,
 				LoginPlaceholder = TranslationTables.Translate("LoginDialogUserNamePlaceholderText"),
 				PasswordPlaceholder = TranslationTables.Translate("LoginDialogPwdPlaceholderText")
 			});
